@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 static unsafe partial class Module1
 {
     [System.STAThread]
-    internal static int main(string[] args)
+    internal static int Main(string[] args)
     {
         System.Windows.Forms.Application.EnableVisualStyles();
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);

@@ -34,6 +34,15 @@ namespace colga
 		public Panel panel2;
 		public SaveFileDialog saveFileDialog1;
 		private IContainer components;
+		public mdichild()
+		{
+			this.InitializeComponent();
+			this.undo_list = new ArrayList();
+			this.undo_pos = 0;
+			this.pen_x = -1;
+			this.pen_y = -1;
+			this.pen_sw = -1;
+		}
 		private void iw()
 		{
 			IContainer container = this.components;

@@ -1,0 +1,25 @@
+using System.Runtime.InteropServices;
+
+namespace colga
+{
+    /// <summary>
+    /// One colour group of the reduction, 48 bytes as Module1.es is indexed. Module1.gl sorts
+    /// the records: an empty group (cnt 0) goes last, the others by max_g, max_r, max_b, max_a.
+    /// </summary>
+    [StructLayout(LayoutKind.Explicit, Size = 48)]
+    public struct colorgroup
+    {
+        [FieldOffset(0)]
+        public int locked;
+        [FieldOffset(4)]
+        public float max_g;
+        [FieldOffset(8)]
+        public float max_r;
+        [FieldOffset(12)]
+        public float max_b;
+        [FieldOffset(16)]
+        public float max_a;
+        [FieldOffset(36)]
+        public int cnt;
+    }
+}

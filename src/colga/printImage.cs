@@ -1,0 +1,9 @@
+namespace colga
+{
+	/// <summary>
+	/// 印刷
+	/// </summary>
+	public class printImage
+	{
+	}
+}
