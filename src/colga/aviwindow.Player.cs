@@ -30,9 +30,5 @@ namespace colga
         private void aviwindow_VisibleChanged(object sender, EventArgs e)
         {
         }
-
-        public void imageRePaint()
-        {
-        }
     }
 }
