@@ -34,7 +34,7 @@ namespace colga
 		public Panel panel2;
 		public SaveFileDialog saveFileDialog1;
 		private IContainer components;
-		public mdichild()
+		public unsafe mdichild()
 		{
 			this.InitializeComponent();
 			this.undo_list = new ArrayList();
@@ -42,6 +42,13 @@ namespace colga
 			this.pen_x = -1;
 			this.pen_y = -1;
 			this.pen_sw = -1;
+			// primbuf is static and sized once for the primary screen at four bytes per pixel.
+			if (mdichild.primbuf == null)
+			{
+				Rectangle bounds = Screen.PrimaryScreen.Bounds;
+				mdichild.primbuf = (uint*)Module1.malloc((uint)(bounds.Height * bounds.Width << 2));
+			}
+			this.hRC = mdichild.gl_context_create(this.panel2, out this.hDC);
 		}
 		private void iw()
 		{
