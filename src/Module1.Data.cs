@@ -14,6 +14,9 @@ static unsafe partial class Module1
 
     internal static int dt;
 
+    // Records in es; after each sort the live groups (cnt not 0) come first.
+    internal static int ek;
+
     // AVI window: the open file, its video stream, the frame decoder, the header of the current
     // frame, the current frame number, the frame count and the play mode bits.
     internal static IAVIFile* ck;
@@ -30,11 +33,46 @@ static unsafe partial class Module1
 
     internal static int cd;
 
+    /// <summary>
+    /// Fills wxyz_work (allocated here, freed by conv_wxyz_final): for every 24-bit colour,
+    /// the luma, Cb and Cr that gh gives. A second call keeps the table it already has.
+    /// </summary>
     internal static void conv_wxyz_init()
     {
+        if (wxyz_work != null)
+        {
+            return;
+        }
+        wxyz_work = (float*) malloc(0x1000000 * 12);
+        float* wxyz = stackalloc float[4];
+        float* entry = wxyz_work;
+        for (uint i = 0; i < 0x1000000; i++)
+        {
+            gh(i, wxyz);
+            entry[0] = wxyz[1];
+            entry[1] = wxyz[2];
+            entry[2] = wxyz[3];
+            entry += 3;
+        }
     }
 
+    /// <summary>
+    /// Merges group idx2 into idx1: the eight floats from max_g to ave_a become the means
+    /// weighted by pixel count, the counts add up, idx2 is left empty (cnt 0) and eg drops by one.
+    /// </summary>
     internal static void gm(image_info ii, colorgroup* groups, int idx1, int idx2)
     {
+        colorgroup* g1 = groups + idx1;
+        colorgroup* g2 = groups + idx2;
+        float t = (float) g2->cnt / (float) (g1->cnt + g2->cnt);
+        float* f1 = &g1->max_g;
+        float* f2 = &g2->max_g;
+        for (int i = 0; i < 8; i++)
+        {
+            f1[i] += (f2[i] - f1[i]) * t;
+        }
+        g1->cnt += g2->cnt;
+        g2->cnt = 0;
+        eg--;
     }
 }
