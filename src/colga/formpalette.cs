@@ -176,7 +176,7 @@ namespace colga
 			this.radioButton9.Location = new System.Drawing.Point(82, 35);
 			this.radioButton9.Name = "radioButton9";
 			this.radioButton9.Size = new System.Drawing.Size(74, 18);
-			this.radioButton9.Text = "不透明";
+			this.radioButton9.Text = "抜き";
 			this.radioButton9.CheckedChanged += new System.EventHandler(this.radioButton_CheckedChanged);
 			this.radioButton10.Location = new System.Drawing.Point(6, 54);
 			this.radioButton10.Name = "radioButton10";
