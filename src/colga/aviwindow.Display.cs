@@ -6,6 +6,19 @@ namespace colga
     public unsafe partial class aviwindow
     {
         /// <summary>
+        /// Under Mono an MDI child hidden before its window exists is shown with its parent all
+        /// the same, so the window is made when it is shown.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            base.SetVisibleCore(value);
+            if (value && !base.IsHandleCreated && base.MdiParent != null)
+            {
+                base.CreateHandle();
+            }
+        }
+
+        /// <summary>
         /// Draws the current frame in panel1 with mdichild's drawing, at the zoom, grid and draw
         /// type of the 表示 menu; the GL context is made at the first paint.
         /// </summary>

@@ -225,6 +225,12 @@ namespace colga
 			this.comboBox4.SelectedIndex = 0;
 		}
 
+		// Mono では、ウィンドウができる前に隠した MDI 子ウィンドウも親と一緒に表示されるので、表示した時にウィンドウを作る
+		protected override void SetVisibleCore( bool value ) {
+			base.SetVisibleCore( value );
+			if( value == true && IsHandleCreated == false && MdiParent != null ) CreateHandle();
+		}
+
 		// アクティブなイメージ (なければ null)
 		private static image_info active_image() {
 			if( mdichild.lastActive == null ) return null;
