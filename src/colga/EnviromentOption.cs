@@ -126,7 +126,7 @@ namespace colga
 			this.label4.Location = new System.Drawing.Point(12, 181);
 			this.label4.Text = "グリッド";
 			this.comboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox1.Items.AddRange( new object[] { "実線", "点線" } );
+			this.comboBox1.Items.AddRange( new object[] { "暗い線", "明るい線", "灰色の線" } );
 			this.comboBox1.Location = new System.Drawing.Point(108, 178);
 			this.comboBox1.Size = new System.Drawing.Size(100, 20);
 			this.label5.AutoSize = true;
