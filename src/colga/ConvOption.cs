@@ -203,9 +203,9 @@ namespace colga
 			radioButton1.Checked = cbase.conv_mode == 0;
 			radioButton2.Checked = cbase.conv_mode == 1;
 			radioButton3.Checked = cbase.conv_mode == 2;
-			numericUpDown1.Value = cbase.target_color;
+			ConvTrim.updown_set( numericUpDown1, cbase.target_color );
 			comboBox1.SelectedIndex = cbase.dither_type;
-			numericUpDown2.Value = cbase.dither_level;
+			ConvTrim.updown_set( numericUpDown2, cbase.dither_level );
 			comboBox2.SelectedIndex = cbase.transparency_mode;
 
 			DialogResult result = this.ShowDialog();
@@ -220,10 +220,10 @@ namespace colga
 				}
 				else {
 					cbase.conv_mode = 0;
-					cbase.target_color = (int)numericUpDown1.Value;
+					cbase.target_color = ConvTrim.updown_value( numericUpDown1 );
 				}
 				cbase.dither_type = comboBox1.SelectedIndex;
-				cbase.dither_level = (int)numericUpDown2.Value;
+				cbase.dither_level = ConvTrim.updown_value( numericUpDown2 );
 				cbase.transparency_mode = comboBox2.SelectedIndex;
 			}
 			return result;
