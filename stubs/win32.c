@@ -34,12 +34,3 @@ int fopen_s(FILE **file, const char *name, const char *mode)
     *file = fopen(name, mode);
     return *file != NULL ? 0 : errno;
 }
-
-/* avifil32: the library needs no global state. */
-void AVIFileInit(void)
-{
-}
-
-void AVIFileExit(void)
-{
-}
