@@ -1,8 +1,7 @@
 /*
- * Stand-in for the Win32 libraries that colga calls and Linux lacks (kernel32, winmm,
- * msvcrt's fopen_s, avifil32, and later user32, gdi32 and opengl32's wgl*). colga.exe.config
- * maps those DLL names to the library built from this file; the gl* calls it does not define
- * resolve through its dependency on Mesa's libGL.
+ * Stand-in for the Win32 calls that colga makes and Linux lacks: kernel32's Sleep, winmm's
+ * timeGetTime and msvcrt's fopen_s (stubs/gl.c and stubs/avifil.c hold the rest). App.config
+ * maps those DLL names to libcolgawin32.so, the library built from the stubs/ files.
  */
 #include <stdio.h>
 #include <stdint.h>

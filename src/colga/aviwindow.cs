@@ -230,7 +230,7 @@ namespace colga
                                 }
                                 else if (bitCount == 24)
                                 {
-                                    byte* pixel = pixels + (srcRow + col) * 3;
+                                    byte* pixel = pixels + srcRow / stride * ((width * 3 + 3) & ~3) + col * 3;
                                     // Packs the stored blue, green, red bytes into one value with
                                     // a fully opaque alpha.
                                     color = ((pixel[2] | 0xFFFFFF00u) << 8 | pixel[1]) << 8 | pixel[0];
@@ -678,6 +678,7 @@ namespace colga
             }
             this.avi_filename = null;
             this.VFWIN_CloseAVIFile();
+            this.VFWIN_Reflesh();
         }
 
         [HandleProcessCorruptedStateExceptions]
