@@ -1467,9 +1467,8 @@ namespace colga
 			if( mdichild.check_mdi() != 0 ) {
 				image_info image = mdichild.lastActive.image;
 
-				// A null path with BITMAP is what this copy-to-clipboard command passes to
-				// save_to_file.
-				if( image != null ) image.save_to_file( IMGFMT.BITMAP, null );
+				// CLIPBOARD with a null path makes save_to_file put the image on the clipboard.
+				if( image != null ) image.save_to_file( IMGFMT.CLIPBOARD, null );
 			}
 		}
 
