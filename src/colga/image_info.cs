@@ -143,7 +143,7 @@ namespace colga
             int num = -1;
             if (((filename == null) || (filename == "")) && (Clipboard.ContainsImage() == true))
             {
-                System.Drawing.Image clipImage = Clipboard.GetImage();
+                System.Drawing.Image clipImage = Clipboard.GetImage() ?? (System.Drawing.Image) Clipboard.GetData("colga.Image");
                 if (clipImage != null)
                 {
                     this.image_create(clipImage);
@@ -497,6 +497,13 @@ namespace colga
                 }
             }
             image.UnlockBits(bitmapdata);
+            // libgdiplus cannot write a paletted bitmap to TIFF; like GDI+ it takes 32 bits.
+            if ((file_format == IMGFMT.TIFF) && (this.image_type != IMGTYP.ARGB))
+            {
+                Bitmap argb = new Bitmap(image);
+                image.Dispose();
+                image = argb;
+            }
             switch (file_format)
             {
                 case IMGFMT.JPEG:
@@ -570,7 +577,11 @@ namespace colga
                     break;
                 }
                 case IMGFMT.CLIPBOARD:
-                    Clipboard.SetImage(image);
+                    // Mono's X11 clipboard never hands back "Bitmap", so the copy also goes under
+                    // a private format; both are copies, as image is disposed below.
+                    DataObject data = new DataObject(DataFormats.Bitmap, new Bitmap(image));
+                    data.SetData("colga.Image", new Bitmap(image));
+                    Clipboard.SetDataObject(data, true);
                     break;
             }
             if (image != null)
