@@ -1878,7 +1878,7 @@ namespace colga
 					// uints per row.
 					for( j = 0; j < im.height ; j++ ) {
 						for( i = 0 ; i < im.width ; i++ ) {
-							temp = (uint*)(im.argb_buff + (im.width * j + i) * 4);
+							temp = (uint*)(im.argb_buff + (im.width * j + i));
 							*(buf + data_img.Stride * j / 4 + i ) = *temp;
 						}
 					}
