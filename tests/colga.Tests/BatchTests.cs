@@ -83,7 +83,7 @@ namespace colga.Tests
                 answer.Tick += delegate
                 {
                     foreach (Form f in Application.OpenForms)
-                        if (!(f is Form1) && !(f is batch) && f.Modal) f.Close();
+                        if (f.GetType().Name.Contains("MessageBox")) { f.Close(); break; }
                 };
                 answer.Start();
                 Run(Dialog(form), dir, 3, (int)IMGFMT.TGA, true);
