@@ -65,7 +65,7 @@ namespace colga
 			string title = Application.OpenForms[0].Text;
 			this.Text = title + " について";
 			label1.Text = title;
-			label2.Text = "Version " + Application.ProductVersion;
+			label2.Text = "Version " + typeof( about ).Assembly.GetName().Version.ToString();
 		}
 	}
 }

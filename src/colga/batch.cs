@@ -152,7 +152,7 @@ namespace colga
 			// 
 			this.button1.Location = new System.Drawing.Point(264, 176);
 			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(100, 22);
+			this.button1.Size = new System.Drawing.Size(100, 24);
 			this.button1.TabIndex = 6;
 			this.button1.Text = "ファイル追加";
 			this.button1.Click += new System.EventHandler(this.button1_Click);
@@ -161,25 +161,25 @@ namespace colga
 			// 
 			this.button2.Location = new System.Drawing.Point(372, 176);
 			this.button2.Name = "button2";
-			this.button2.Size = new System.Drawing.Size(100, 22);
+			this.button2.Size = new System.Drawing.Size(100, 24);
 			this.button2.TabIndex = 7;
 			this.button2.Text = "リストをクリア";
 			this.button2.Click += new System.EventHandler(this.button2_Click);
 			// 
 			// button3
 			// 
-			this.button3.Location = new System.Drawing.Point(264, 204);
+			this.button3.Location = new System.Drawing.Point(264, 206);
 			this.button3.Name = "button3";
-			this.button3.Size = new System.Drawing.Size(100, 22);
+			this.button3.Size = new System.Drawing.Size(100, 24);
 			this.button3.TabIndex = 8;
 			this.button3.Text = "減色オプション";
 			this.button3.Click += new System.EventHandler(this.button3_Click);
 			// 
 			// button4
 			// 
-			this.button4.Location = new System.Drawing.Point(372, 204);
+			this.button4.Location = new System.Drawing.Point(372, 206);
 			this.button4.Name = "button4";
-			this.button4.Size = new System.Drawing.Size(100, 22);
+			this.button4.Size = new System.Drawing.Size(100, 24);
 			this.button4.TabIndex = 9;
 			this.button4.Text = "サイズオプション";
 			this.button4.Click += new System.EventHandler(this.button4_Click);
