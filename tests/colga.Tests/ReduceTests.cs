@@ -145,16 +145,18 @@ namespace colga.Tests
             clgbase.CLG.transparency_mode = 0;
         }
 
+        // Edits and answers the dialog once it is up (a click before that would close it for good).
         static DialogResult Answer(ConvOption f, string button, Action<ConvOption> edit)
         {
-            Timer t = new Timer { Interval = 200 };
-            t.Tick += (s, e) =>
+            EventHandler shown = null;
+            shown = (s, e) =>
             {
-                t.Stop();
+                if (!f.Visible) return;
+                f.VisibleChanged -= shown;
                 edit(f);
                 ((Button)Field(f, button)).PerformClick();
             };
-            t.Start();
+            f.VisibleChanged += shown;
             return f.OpenGenshokuDialog();
         }
 
