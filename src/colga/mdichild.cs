@@ -128,17 +128,20 @@ namespace colga
 				int imgHeight = (int)(double)(img.height * zoom);
 				int viewWidth;
 				int viewHeight;
-				if (imgWidth > base.ClientSize.Width)
+				// Under Mono the client area still holds the scroll bars; the view is what they leave.
+				int clientWidth = base.ClientSize.Width - (base.VScroll ? SystemInformation.VerticalScrollBarWidth : 0);
+				int clientHeight = base.ClientSize.Height - (base.HScroll ? SystemInformation.HorizontalScrollBarHeight : 0);
+				if (imgWidth > clientWidth)
 				{
-					viewWidth = base.ClientSize.Width;
+					viewWidth = clientWidth;
 				}
 				else
 				{
 					viewWidth = imgWidth;
 				}
-				if (imgHeight > base.ClientSize.Height)
+				if (imgHeight > clientHeight)
 				{
-					viewHeight = base.ClientSize.Height;
+					viewHeight = clientHeight;
 				}
 				else
 				{
@@ -396,7 +399,9 @@ namespace colga
 			{
 				return;
 			}
-			this.AutoScrollPosition = new Point(0, 0);
+			// Mono moves the panels before it stores the new scroll position, so the reset waits
+			// until the move that raised this event is over.
+			base.BeginInvoke((MethodInvoker)delegate { this.AutoScrollPosition = new Point(0, 0); });
 		}
 		private unsafe void check_colpos_type(MouseButtons btn, int* colpos, int* pen_width, int* pen_mode)
 		{

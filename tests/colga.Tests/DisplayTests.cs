@@ -102,6 +102,46 @@ namespace colga.Tests
         }
 
         [Fact]
+        public void ScrolledToTheEndTheLastPixelShowsAndZoomingOutKeepsTheWindow()
+        {
+            // Each pixel holds its own x and y: red and green the low bytes, blue the high bits.
+            uint[] big = new uint[1500 * 1100];
+            for (int i = 0; i < big.Length; i++)
+            {
+                int x = i % 1500, y = i / 1500;
+                big[i] = 0xFF000000u | (uint)((x & 255) << 16 | (y & 255) << 8 | (x >> 8) << 4 | y >> 8);
+            }
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                mdichild child = new mdichild();
+                child.MdiParent = form;
+                fixed (uint* p = big)
+                {
+                    child.image = new image_info(1500, 1100, p);
+                }
+                child.Show();
+                Call(child, "mdichild_Activated", child, EventArgs.Empty);
+                child.mdichild_zoom_change();
+                Application.DoEvents();
+                child.AutoScrollPosition = new Point(1500, 1100);
+                Application.DoEvents();
+                child.imageRePaint();
+                // The bottom-right pixel left visible by the scroll bars is the image's last one.
+                Assert.Equal(0xDB4B54u, Read(child, child.ClientSize.Width - SystemInformation.VerticalScrollBarWidth - 1, child.ClientSize.Height - SystemInformation.HorizontalScrollBarHeight - 1));
+
+                Call(form, "toolStripMenuItem201_Click", form.GetType().GetField("toolStripMenuItem202", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form), EventArgs.Empty);
+                Application.DoEvents();
+                // Zoomed out until the scroll position is past the image height, the view goes back
+                // to the top-left.
+                Assert.Equal(new Size(1125, 825), child.panel1.Size);
+                Assert.Equal(Point.Empty, child.panel1.Location);
+                Assert.Equal(Point.Empty, child.AutoScrollPosition);
+                child.Close();
+            }
+        }
+
+        [Fact]
         public void DrawTypesAndGridChangeThePicture()
         {
             using (Form1 form = new Form1())
