@@ -13,13 +13,11 @@ namespace colga
 		private System.Windows.Forms.CheckBox checkBox1;
 		private System.Windows.Forms.CheckBox checkBox2;
 		private System.Windows.Forms.CheckBox checkBox3;
-		private System.Windows.Forms.CheckBox checkBox4;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.Label label3;
 		private System.Windows.Forms.Label label4;
 		private System.Windows.Forms.Label label5;
-		private System.Windows.Forms.Label label6;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.Label label8;
 		private System.Windows.Forms.Label label9;
@@ -33,7 +31,6 @@ namespace colga
 		private System.Windows.Forms.NumericUpDown numericUpDown2;
 		private System.Windows.Forms.ComboBox comboBox1;
 		private System.Windows.Forms.ComboBox comboBox2;
-		private System.Windows.Forms.ComboBox comboBox3;
 		private System.Windows.Forms.ComboBox comboBox4;
 		private System.Windows.Forms.ComboBox comboBox5;
 		private System.Windows.Forms.ColorDialog colorDialog1;
@@ -47,13 +44,11 @@ namespace colga
 			this.checkBox1 = new System.Windows.Forms.CheckBox();
 			this.checkBox2 = new System.Windows.Forms.CheckBox();
 			this.checkBox3 = new System.Windows.Forms.CheckBox();
-			this.checkBox4 = new System.Windows.Forms.CheckBox();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
 			this.label3 = new System.Windows.Forms.Label();
 			this.label4 = new System.Windows.Forms.Label();
 			this.label5 = new System.Windows.Forms.Label();
-			this.label6 = new System.Windows.Forms.Label();
 			this.label7 = new System.Windows.Forms.Label();
 			this.label8 = new System.Windows.Forms.Label();
 			this.label9 = new System.Windows.Forms.Label();
@@ -67,7 +62,6 @@ namespace colga
 			this.numericUpDown2 = new System.Windows.Forms.NumericUpDown();
 			this.comboBox1 = new System.Windows.Forms.ComboBox();
 			this.comboBox2 = new System.Windows.Forms.ComboBox();
-			this.comboBox3 = new System.Windows.Forms.ComboBox();
 			this.comboBox4 = new System.Windows.Forms.ComboBox();
 			this.comboBox5 = new System.Windows.Forms.ComboBox();
 			this.colorDialog1 = new System.Windows.Forms.ColorDialog();
@@ -120,7 +114,7 @@ namespace colga
 			this.button2.Text = "選択...";
 			this.button2.Click += new System.EventHandler( this.button_color_Click );
 			// 
-			// 表示 (grid_type, background_type, argb_unit, cursor_zoom)
+			// 表示 (grid_type, background_type)
 			// 
 			this.label4.AutoSize = true;
 			this.label4.Location = new System.Drawing.Point(12, 181);
@@ -136,49 +130,39 @@ namespace colga
 			this.comboBox2.Items.AddRange( new object[] { "パターン1", "パターン2", "パターン3", "パターン4", "パターン5" } );
 			this.comboBox2.Location = new System.Drawing.Point(300, 178);
 			this.comboBox2.Size = new System.Drawing.Size(100, 20);
-			this.label6.AutoSize = true;
-			this.label6.Location = new System.Drawing.Point(12, 211);
-			this.label6.Text = "ARGBの表示";
-			this.comboBox3.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.comboBox3.Items.AddRange( new object[] { "10進数 (0-255)", "16進数 (00-FF)" } );
-			this.comboBox3.Location = new System.Drawing.Point(108, 208);
-			this.comboBox3.Size = new System.Drawing.Size(106, 20);
-			this.checkBox4.AutoSize = true;
-			this.checkBox4.Location = new System.Drawing.Point(226, 210);
-			this.checkBox4.Text = "カーソル位置を中心に拡大、縮小";
 			// 
 			// 保存 (jpeg_compress, dds_format, pvr_format)
 			// 
 			this.label7.AutoSize = true;
-			this.label7.Location = new System.Drawing.Point(12, 241);
+			this.label7.Location = new System.Drawing.Point(12, 211);
 			this.label7.Text = "JPEG品質 (%)";
-			this.numericUpDown2.Location = new System.Drawing.Point(108, 238);
+			this.numericUpDown2.Location = new System.Drawing.Point(108, 208);
 			this.numericUpDown2.Minimum = new decimal(1);
 			this.numericUpDown2.Maximum = new decimal(100);
 			this.numericUpDown2.Size = new System.Drawing.Size(60, 19);
 			this.label8.AutoSize = true;
-			this.label8.Location = new System.Drawing.Point(12, 271);
+			this.label8.Location = new System.Drawing.Point(12, 241);
 			this.label8.Text = "DDS形式";
 			this.comboBox4.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBox4.Items.AddRange( new object[] { "A8R8G8B8", "X8R8G8B8", "A1R5G5B5", "A4R4G4B4", "R5G6B5" } );
-			this.comboBox4.Location = new System.Drawing.Point(108, 268);
+			this.comboBox4.Location = new System.Drawing.Point(108, 238);
 			this.comboBox4.Size = new System.Drawing.Size(100, 20);
 			this.label9.AutoSize = true;
-			this.label9.Location = new System.Drawing.Point(220, 271);
+			this.label9.Location = new System.Drawing.Point(220, 241);
 			this.label9.Text = "PVR形式";
 			this.comboBox5.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBox5.Items.AddRange( new object[] { "ARGB8888", "ARGB4444", "ARGB1555", "RGB565" } );
-			this.comboBox5.Location = new System.Drawing.Point(300, 268);
+			this.comboBox5.Location = new System.Drawing.Point(300, 238);
 			this.comboBox5.Size = new System.Drawing.Size(100, 20);
 			// 
 			// button3, button4
 			// 
-			this.button3.Location = new System.Drawing.Point(272, 306);
+			this.button3.Location = new System.Drawing.Point(272, 276);
 			this.button3.Size = new System.Drawing.Size(75, 23);
 			this.button3.Text = "OK";
 			this.button3.Click += new System.EventHandler( this.button3_Click );
 			this.button4.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.button4.Location = new System.Drawing.Point(353, 306);
+			this.button4.Location = new System.Drawing.Point(353, 276);
 			this.button4.Size = new System.Drawing.Size(75, 23);
 			this.button4.Text = "キャンセル";
 			// 
@@ -186,10 +170,10 @@ namespace colga
 			// 
 			this.AcceptButton = this.button3;
 			this.CancelButton = this.button4;
-			this.ClientSize = new System.Drawing.Size(440, 341);
+			this.ClientSize = new System.Drawing.Size(440, 311);
 			this.Controls.AddRange( new System.Windows.Forms.Control[] {
 				this.groupBox1, this.label3, this.textBox2, this.button2, this.label4, this.comboBox1, this.label5, this.comboBox2,
-				this.label6, this.comboBox3, this.checkBox4, this.label7, this.numericUpDown2, this.label8, this.comboBox4,
+				this.label7, this.numericUpDown2, this.label8, this.comboBox4,
 				this.label9, this.comboBox5, this.button3, this.button4 } );
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
@@ -216,8 +200,6 @@ namespace colga
 			textBox2.Text = cbase.back_color.ToString( "X8" );
 			comboBox1.SelectedIndex = cbase.grid_type;
 			comboBox2.SelectedIndex = cbase.background_type;
-			comboBox3.SelectedIndex = cbase.argb_unit;
-			checkBox4.Checked = ( cbase.cursor_zoom != 0 );
 			ConvTrim.updown_set( numericUpDown2, cbase.jpeg_compress );
 			comboBox4.SelectedIndex = (int)cbase.dds_format;
 			comboBox5.SelectedIndex = (int)cbase.pvr_format;
@@ -246,8 +228,6 @@ namespace colga
 			cbase.nuki_flg_palette0 = checkBox3.Checked ? 1 : 0;
 			cbase.grid_type = comboBox1.SelectedIndex;
 			cbase.background_type = comboBox2.SelectedIndex;
-			cbase.argb_unit = comboBox3.SelectedIndex;
-			cbase.cursor_zoom = checkBox4.Checked ? 1 : 0;
 			cbase.jpeg_compress = ConvTrim.updown_value( numericUpDown2 );
 			cbase.dds_format = (DDSFMT)comboBox4.SelectedIndex;
 			cbase.pvr_format = (PVRFMT)comboBox5.SelectedIndex;

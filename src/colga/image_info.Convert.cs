@@ -186,11 +186,16 @@ namespace colga
 
         public unsafe void image_scaling(int new_w, int new_h)
         {
+            // Without パレットを保持する a paletted image is turned to ARGB and gets the filter.
+            if (this.image_type != IMGTYP.ARGB && clgbase.CLG.trim_palette_reserve == 0)
+            {
+                this.image_to_argb();
+            }
             int width = this.width;
             int height = this.height;
             if (this.image_type != IMGTYP.ARGB)
             {
-                // Paletted images keep their indexes: the nearest source pixel.
+                // With パレットを保持する paletted images keep their indexes: the nearest source pixel.
                 int* numPtr = (int*) Module1.malloc((uint) ((new_w * new_h) * 4));
                 for (int i = 0; i < new_h; i++)
                 {

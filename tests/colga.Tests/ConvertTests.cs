@@ -120,7 +120,8 @@ namespace colga.Tests
             {
                 clgbase c = clgbase.CLG;
                 ConvTrim dlg = Ctl<ConvTrim>(f, "fconvtrim");
-                dlg.VisibleChanged += (s, e) => { if (dlg.Visible) Ctl<Button>(dlg, "button1").PerformClick(); };
+                bool reserve = false;
+                dlg.VisibleChanged += (s, e) => { if (dlg.Visible) { Ctl<CheckBox>(dlg, "checkBox2").Checked = reserve; Ctl<Button>(dlg, "button1").PerformClick(); } };
                 // サイズ変更, margins: new area in the back colour
                 c.back_color = 0xFF00FF00; c.trim_mode = 1; c.trim_2left = 1; c.trim_2bottom = 2;
                 Menu(f, 306, 306, Argb(3, 2, Enumerable.Repeat(0xFF112233u, 6).ToArray()));
@@ -133,14 +134,19 @@ namespace colga.Tests
                 Menu(f, 307, 307, img);
                 Assert.Equal(1, c.trim_or_scaling);
                 Assert.Equal(new uint[] { 0xFF09911A, 0xFF112233, 0xFF00FF00, 0xFF00FF00 }, Px(mdichild.lastActive.image));
+                // Enlarging is bilinear, and so is a paletted image's without パレットを保持する
+                c.trim_4size = 200;
+                Menu(f, 307, 307, Pal(new uint[] { 0xFF000000, 0xFFFFFFFF }, 0, 1));
+                Assert.Equal(IMGTYP.ARGB, mdichild.lastActive.image.image_type);
+                Assert.Equal(new uint[] { 0xFF000000, 0xFF404040, 0xFFBFBFBF, 0xFFFFFFFF }, Px(mdichild.lastActive.image).Take(4));
+                // With it, the palette stays: nearest index
+                reserve = true;
+                Menu(f, 307, 307, Pal(new uint[] { 0xFF000000, 0xFFFFFFFF }, 1, 0));
+                Assert.Equal(1, c.trim_palette_reserve);
             }
-            // Enlarging is bilinear; paletted: nearest index, new area index 0
-            image_info a = Argb(2, 1, 0xFF000000, 0xFFFFFFFF);
-            a.image_scaling(4, 1);
-            Assert.Equal(new uint[] { 0xFF000000, 0xFF404040, 0xFFBFBFBF, 0xFFFFFFFF }, Px(a));
-            image_info p = Pal(new uint[] { 0xFF000000, 0xFFFFFFFF }, 1, 0);
-            p.image_scaling(4, 1);
-            Assert.Equal(new[] { 1, 1, 0, 0 }, Enumerable.Range(0, 4).Select(i => p.index_buff[i]));
+            image_info p = mdichild.lastActive.image;
+            Assert.Equal(new[] { 1, 1, 0, 0, 1, 1, 0, 0 }, Enumerable.Range(0, 8).Select(i => p.index_buff[i]));
+            // Trimming a paletted image: new area index 0
             clgbase c2 = clgbase.CLG;
             c2.trim_mode = 2; c2.trim_3mode = 1;
             p.trim_calc();
