@@ -1301,8 +1301,8 @@ namespace colga
 		}
 
 		/// <summary>
-		/// Cancel in the confirmation keeps the application open; FormClosed, and with it the
-		/// settings save, then never runs.
+		/// Cancel in the confirmation keeps the application open and saves nothing. OK saves the
+		/// settings here, because Mono hides the tool windows before FormClosed.
 		/// </summary>
 		private void Form1_FormClosing( object sender, System.Windows.Forms.FormClosingEventArgs e ) {
 			if( System.Windows.Forms.MessageBox.Show(
@@ -1310,13 +1310,10 @@ namespace colga
 				== System.Windows.Forms.DialogResult.Cancel ) {
 				e.Cancel = true;
 			}
+			else save_ini_file();
 		}
 
-		/// <summary>
-		/// Settings are saved only after the close has been confirmed.
-		/// </summary>
 		private void Form1_FormClosed( object sender, System.Windows.Forms.FormClosedEventArgs e ) {
-			save_ini_file();
 		}
 
 		// ドラッグエンター

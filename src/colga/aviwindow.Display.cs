@@ -6,15 +6,24 @@ namespace colga
     public unsafe partial class aviwindow
     {
         /// <summary>
-        /// Under Mono an MDI child hidden before its window exists is shown with its parent all
-        /// the same, so the window is made when it is shown.
+        /// Under Mono an MDI child shown before its parent is shown with the parent only while it
+        /// has no window, and hiding it cannot undo that. So the first show makes the window and
+        /// keeps it hidden, and a second show before the parent's drops it again so that it
+        /// appears with the parent.
         /// </summary>
         protected override void SetVisibleCore(bool value)
         {
             base.SetVisibleCore(value);
-            if (value && !base.IsHandleCreated && base.MdiParent != null)
+            if (value && base.MdiParent != null && !base.MdiParent.Visible)
             {
-                base.CreateHandle();
+                if (!base.IsHandleCreated)
+                {
+                    base.CreateHandle();
+                }
+                else
+                {
+                    base.DestroyHandle();
+                }
             }
         }
 

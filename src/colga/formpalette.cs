@@ -225,10 +225,14 @@ namespace colga
 			this.comboBox4.SelectedIndex = 0;
 		}
 
-		// Mono では、ウィンドウができる前に隠した MDI 子ウィンドウも親と一緒に表示されるので、表示した時にウィンドウを作る
+		// Mono では、親より先に表示した MDI 子ウィンドウは、ウィンドウがなければ親と一緒に表示され、隠しても取り消せない。
+		// そこで最初の表示でウィンドウを作って隠れたままにし、親の表示前にもう一度表示されたらウィンドウを捨てて親と一緒に表示させる
 		protected override void SetVisibleCore( bool value ) {
 			base.SetVisibleCore( value );
-			if( value == true && IsHandleCreated == false && MdiParent != null ) CreateHandle();
+			if( value == true && MdiParent != null && MdiParent.Visible == false ) {
+				if( IsHandleCreated == false ) CreateHandle();
+				else DestroyHandle();
+			}
 		}
 
 		// アクティブなイメージ (なければ null)

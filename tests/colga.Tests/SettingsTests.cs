@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using colga;
 using Xunit;
 
@@ -42,6 +43,45 @@ namespace colga.Tests
                 Assert.Equal("out dir", cbase.batch_out_folder_name);
                 // The ring buffer is written oldest first, so the one entry comes back in slot 9.
                 Assert.Equal("/tmp/a.bmp", cbase.image_last_open_log10[9]);
+            }
+            File.Delete(ini);
+        }
+
+        static Form Tool(Form1 form, string name)
+        {
+            return (Form)typeof(Form1).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        [Fact]
+        public void ToolWindowsShownAtExitAreShownAtTheNextStartAndHiddenOnesStayHidden()
+        {
+            string ini = Path.Combine(Path.GetDirectoryName(typeof(clgbase).Assembly.Location), "colga.ini");
+            File.Delete(ini);
+            foreach (bool shown in new[] { true, false })
+            {
+                Form1 form = new Form1();
+                form.Show();
+                Tool(form, "fpalette").Visible = shown;
+                Tool(form, "faviwindow").Visible = shown;
+                // ファイル→終了, answered OK
+                using (Timer timer = new Timer { Interval = 50 })
+                {
+                    timer.Tick += (s, e) =>
+                    {
+                        foreach (Form m in Application.OpenForms)
+                            if (m.GetType().Name.Contains("MessageBox"))
+                                foreach (Control c in m.Controls)
+                                    if (c is Button b && b.Text == "OK") { b.PerformClick(); return; }
+                    };
+                    timer.Start();
+                    form.Close();
+                }
+                using (Form1 next = new Form1())
+                {
+                    next.Show();
+                    Application.DoEvents();
+                    Assert.Equal(new[] { shown, shown }, new[] { Tool(next, "fpalette").Visible, Tool(next, "faviwindow").Visible });
+                }
             }
             File.Delete(ini);
         }
