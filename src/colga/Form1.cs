@@ -1816,6 +1816,8 @@ namespace colga
 		// 表示->開いているウィンドウ
 		private void toolStripMenuItemWindow_Click( object sender, EventArgs e ) {
 			ToolStripMenuItem item = (ToolStripMenuItem)sender;
+			// Mono では BringToFront でアクティブにならない
+			((Form)item.Tag).Activate();
 			((Form)item.Tag).BringToFront();
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -138,6 +139,52 @@ namespace colga.Tests
                 Assert.Equal(Point.Empty, child.panel1.Location);
                 Assert.Equal(Point.Empty, child.AutoScrollPosition);
                 child.Close();
+            }
+        }
+
+        [Fact]
+        public void ChoosingAWindowFromTheOpenWindowsListMakesItTheActiveImage()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                mdichild first = Open(form, 4);
+                mdichild second = Open(form, 4);
+                Assert.Same(second, mdichild.lastActive);
+                Call(form, "toolStripMenuItem_02_DropDownOpening", null, EventArgs.Empty);
+                ToolStripMenuItem list = (ToolStripMenuItem)form.GetType().GetField("toolStripMenuItem204", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                foreach (ToolStripItem item in list.DropDownItems)
+                {
+                    if (item.Tag == first) item.PerformClick();
+                }
+                Application.DoEvents();
+                Assert.Same(first, mdichild.lastActive);
+            }
+        }
+
+        [Fact]
+        public void PrintPreviewDrawsTheActiveImageOnThePage()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                Open(form, 4);
+                PrintPreviewDialog dlg = (PrintPreviewDialog)form.GetType().GetField("printPreviewDialog1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                Bitmap page = new Bitmap(500, 300);
+                // The page of the dialog's document is drawn here: Mono's preview needs an installed printer.
+                dlg.Shown += (s, e) =>
+                {
+                    using (Graphics g = Graphics.FromImage(page))
+                    {
+                        Call(dlg.Document, "OnPrintPage", new PrintPageEventArgs(g, new Rectangle(50, 50, 400, 200), new Rectangle(0, 0, 500, 300), null));
+                    }
+                    dlg.Close();
+                };
+                Call(form, "toolStripMenuItem013_Click", null, EventArgs.Empty);
+                // Each image pixel covers 100x100 of the margins.
+                Assert.Equal(Color.Red.ToArgb(), page.GetPixel(100, 100).ToArgb());
+                Assert.Equal(Color.Lime.ToArgb(), page.GetPixel(400, 100).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), page.GetPixel(200, 200).ToArgb());
             }
         }
 
