@@ -279,6 +279,15 @@ namespace colga
             {
                 this.VFWIN_SetFrame(7);
             }
+            else if (base.Visible)
+            {
+                // Mono scales the controls for its font after the resize handlers placed them, so
+                // they place them again; and the GL window over panel1 keeps Mono from repainting
+                // the panel when it is shown again.
+                this.aviwindow_SizeChanged(this, e);
+                this.panel2_Resize(this, e);
+                this.panel1.Invalidate();
+            }
         }
     }
 }

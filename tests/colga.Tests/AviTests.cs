@@ -106,6 +106,31 @@ namespace colga.Tests
         }
 
         [Fact]
+        public void ShownWindowKeepsItsBarInsideAndRepaintsTheViewWhenShownAgain()
+        {
+            using (Form1 f = new Form1())
+            {
+                f.Show();
+                aviwindow w = (aviwindow)Get(f, "faviwindow");
+                w.Visible = true;
+                Application.DoEvents();
+                Panel bar = (Panel)Get(w, "panel2"), view = (Panel)Get(w, "panel1");
+                foreach (Control c in bar.Controls)
+                {
+                    Assert.True(c.Left < bar.Width, c.Name);
+                }
+                Assert.True(((Control)Get(w, "label1")).Right <= bar.Width);
+                Assert.True(view.Right <= w.ClientSize.Width);
+                int paints = 0;
+                view.Paint += (s, e) => paints++;
+                w.Visible = false;
+                w.Visible = true;
+                Application.DoEvents();
+                Assert.True(paints > 0);
+            }
+        }
+
+        [Fact]
         public void SavedAviReopensWithTheSameFrames()
         {
             string path = WriteAvi(4, 8, 10), copy = Path.Combine(Path.GetTempPath(), "colga_avi_saved.avi");
