@@ -128,25 +128,25 @@ namespace colga
 				int imgHeight = (int)(double)(img.height * zoom);
 				int viewWidth;
 				int viewHeight;
-				// Under Mono the client area still holds the scroll bars; the view is what they leave.
-				int clientWidth = base.ClientSize.Width - (base.VScroll ? SystemInformation.VerticalScrollBarWidth : 0);
-				int clientHeight = base.ClientSize.Height - (base.HScroll ? SystemInformation.HorizontalScrollBarHeight : 0);
-				if (imgWidth > clientWidth)
+				if (imgWidth > base.ClientSize.Width)
 				{
-					viewWidth = clientWidth;
+					viewWidth = base.ClientSize.Width;
 				}
 				else
 				{
 					viewWidth = imgWidth;
 				}
-				if (imgHeight > clientHeight)
+				if (imgHeight > base.ClientSize.Height)
 				{
-					viewHeight = clientHeight;
+					viewHeight = base.ClientSize.Height;
 				}
 				else
 				{
 					viewHeight = imgHeight;
 				}
+				// Under Mono the client area still holds the scroll bars; the view is what they leave.
+				viewWidth = Math.Min(viewWidth, base.ClientSize.Width - (base.VScroll ? SystemInformation.VerticalScrollBarWidth : 0));
+				viewHeight = Math.Min(viewHeight, base.ClientSize.Height - (base.HScroll ? SystemInformation.HorizontalScrollBarHeight : 0));
 				int left = this.panel1.Left;
 				int top = this.panel1.Top;
 				// Clamps the scroll offset of panel1 so the image never shows a gap on the right
@@ -401,7 +401,10 @@ namespace colga
 			}
 			// Mono moves the panels before it stores the new scroll position, so the reset waits
 			// until the move that raised this event is over.
-			base.BeginInvoke((MethodInvoker)delegate { this.AutoScrollPosition = new Point(0, 0); });
+			base.BeginInvoke((MethodInvoker)delegate
+			{
+				this.AutoScrollPosition = new Point(0, 0);
+			});
 		}
 		private unsafe void check_colpos_type(MouseButtons btn, int* colpos, int* pen_width, int* pen_mode)
 		{
