@@ -22,6 +22,11 @@ namespace colga.Tests
             target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
         }
 
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
         // Opens a window on the 4x2 image the way Form1.file_open_new_window does, at a zoom level.
         static mdichild Open(Form1 form, int level)
         {
@@ -91,7 +96,7 @@ namespace colga.Tests
                 Assert.Equal(0x00FF00u, Read(child, 3, 0));
                 Assert.Equal(0xFFFFFFu, Read(child, 3, 1));
 
-                Call(form, "toolStripMenuItem201_Click", form.GetType().GetField("toolStripMenuItem201", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form), EventArgs.Empty);
+                Call(form, "toolStripMenuItem201_Click", Field(form, "toolStripMenuItem201"), EventArgs.Empty);
                 Application.DoEvents();
                 Assert.Equal(new Size(8, 4), child.panel2.Size);
                 Assert.Equal(0xFF0000u, Read(child, 1, 1));
@@ -131,7 +136,7 @@ namespace colga.Tests
                 // The bottom-right pixel left visible by the scroll bars is the image's last one.
                 Assert.Equal(0xDB4B54u, Read(child, child.ClientSize.Width - SystemInformation.VerticalScrollBarWidth - 1, child.ClientSize.Height - SystemInformation.HorizontalScrollBarHeight - 1));
 
-                Call(form, "toolStripMenuItem201_Click", form.GetType().GetField("toolStripMenuItem202", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form), EventArgs.Empty);
+                Call(form, "toolStripMenuItem201_Click", Field(form, "toolStripMenuItem202"), EventArgs.Empty);
                 Application.DoEvents();
                 // Zoomed out until the scroll position is past the image height, the view goes back
                 // to the top-left.
@@ -152,7 +157,7 @@ namespace colga.Tests
                 mdichild second = Open(form, 4);
                 Assert.Same(second, mdichild.lastActive);
                 Call(form, "toolStripMenuItem_02_DropDownOpening", null, EventArgs.Empty);
-                ToolStripMenuItem list = (ToolStripMenuItem)form.GetType().GetField("toolStripMenuItem204", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                ToolStripMenuItem list = (ToolStripMenuItem)Field(form, "toolStripMenuItem204");
                 foreach (ToolStripItem item in list.DropDownItems)
                 {
                     if (item.Tag == first) item.PerformClick();
@@ -169,7 +174,7 @@ namespace colga.Tests
             {
                 form.Show();
                 Open(form, 4);
-                PrintPreviewDialog dlg = (PrintPreviewDialog)form.GetType().GetField("printPreviewDialog1", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                PrintPreviewDialog dlg = (PrintPreviewDialog)Field(form, "printPreviewDialog1");
                 Bitmap page = new Bitmap(500, 300);
                 // The page of the dialog's document is drawn here: Mono's preview needs an installed printer.
                 dlg.Shown += (s, e) =>
