@@ -625,6 +625,8 @@ namespace colga
 				else if (dialogResult != DialogResult.No)
 				{
 					this.save_image(0);
+					// A Save As left with キャンセル leaves edit_change set, and the window stays.
+					e.Cancel = (this.edit_change != 0);
 				}
 			}
 		}

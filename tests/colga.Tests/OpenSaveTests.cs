@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using colga;
 using Xunit;
 
@@ -152,6 +153,40 @@ namespace colga.Tests
                 Assert.Equal((IMGTYP.ARGB, f, 3, 2), (back.image_type, back.format, back.width, back.height));
                 // JPEG blurs a 3x2 image's colours and GIF takes libgdiplus's fixed palette.
                 if (f == IMGFMT.TIFF) Assert.Equal(Px(ii), Px(back));
+            }
+        }
+
+        [Fact]
+        public void ClosingAnEditedImageAsksToSaveAndCancellingTheSaveAsKeepsTheWindow()
+        {
+            using (Form1 form = new Form1())
+            using (Timer answer = new Timer { Interval = 100 })
+            {
+                form.Show();
+                mdichild child = new mdichild { MdiParent = form, image = Index256(), Text = Tmp("unsaved.bmp") };
+                File.Delete(child.Text);
+                child.Show();
+                child.edit_change = 1;
+                bool cancelled = false;
+                // はい to the question, then the Save As dialog is closed without a name.
+                answer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                    {
+                        if (f.GetType().Name == "DialogForm") { cancelled = true; f.Close(); return; }
+                        if (f.GetType().Name.Contains("MessageBox"))
+                            foreach (Control c in f.Controls)
+                                if (c is Button b && b.Text == "Yes") { b.PerformClick(); return; }
+                    }
+                };
+                answer.Start();
+                child.Close();
+                answer.Stop();
+                Assert.True(cancelled);
+                Assert.False(child.IsDisposed);
+                Assert.Equal(1, child.edit_change);
+                Assert.False(File.Exists(child.Text));
+                child.edit_change = 0;
             }
         }
 
