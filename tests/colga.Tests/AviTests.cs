@@ -18,12 +18,13 @@ namespace colga.Tests
         static uint Pixel(aviwindow w) => ((image_info)Get(w, "image")).argb_buff[0];
         static int Frame => (int)typeof(aviwindow).Assembly.GetType("Module1").GetField("cn", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
-        // An uncompressed AVI, 4x2 pixels, 'bits' per pixel (8 with a grey palette, or 24), whose
-        // frame k has every byte k * 16 + 1; 'compression' goes into biCompression.
-        static string WriteAvi(int frames, int bits, int fps, uint compression = 0)
+        // An uncompressed AVI, width x 2 pixels, 'bits' per pixel (8 with a grey palette, or 24),
+        // whose frame k has every pixel byte k * 16 + 1 and every row padding byte 0xFF;
+        // 'compression' goes into biCompression.
+        static string WriteAvi(int frames, int bits, int fps, uint compression = 0, int width = 4)
         {
-            string path = Path.Combine(Path.GetTempPath(), "colga_avi_" + frames + "_" + bits + ".avi");
-            int pal = bits == 8 ? 256 * 4 : 0, size = 4 * bits / 8 * 2;
+            string path = Path.Combine(Path.GetTempPath(), "colga_avi_" + frames + "_" + bits + "_" + width + ".avi");
+            int pal = bits == 8 ? 256 * 4 : 0, row = (width * bits / 8 + 3) & ~3, size = row * 2;
             var w = new BinaryWriter(File.Create(path));
             void Chunk(string id, Action body)
             {
@@ -38,15 +39,15 @@ namespace colga.Tests
             }
             Chunk("RIFF", () => { w.Write("AVI ".ToCharArray());
                 Chunk("LIST", () => { w.Write("hdrl".ToCharArray());
-                    Chunk("avih", () => { w.Write(1000000 / fps); w.Write(new byte[12]); w.Write(frames); w.Write(0); w.Write(1); w.Write(size); w.Write(4); w.Write(2); w.Write(new byte[16]); });
+                    Chunk("avih", () => { w.Write(1000000 / fps); w.Write(new byte[12]); w.Write(frames); w.Write(0); w.Write(1); w.Write(size); w.Write(width); w.Write(2); w.Write(new byte[16]); });
                     Chunk("LIST", () => { w.Write("strl".ToCharArray());
                         Chunk("strh", () => { w.Write("vids".ToCharArray()); w.Write(new byte[16]); w.Write(1); w.Write(fps); w.Write(0); w.Write(frames); w.Write(new byte[20]); });
-                        Chunk("strf", () => { w.Write(40); w.Write(4); w.Write(2); w.Write((short)1); w.Write((short)bits); w.Write(compression); w.Write(size); w.Write(new byte[16]);
+                        Chunk("strf", () => { w.Write(40); w.Write(width); w.Write(2); w.Write((short)1); w.Write((short)bits); w.Write(compression); w.Write(size); w.Write(new byte[16]);
                             for (int i = 0; i < pal; i += 4) w.Write(i / 4 * 0x010101); });
                     });
                 });
                 Chunk("LIST", () => { w.Write("movi".ToCharArray());
-                    for (int k = 0; k < frames; k++) Chunk("00db", () => { for (int i = 0; i < size; i++) w.Write((byte)(k * 16 + 1)); });
+                    for (int k = 0; k < frames; k++) Chunk("00db", () => { for (int i = 0; i < size; i++) w.Write((byte)(i % row < width * bits / 8 ? k * 16 + 1 : 0xFF)); });
                 });
             });
             w.Close();
@@ -102,6 +103,13 @@ namespace colga.Tests
                 Assert.Equal(0xFF010101u, Pixel(w));
                 ((TrackBar)Get(w, "trackBar1")).Value = 2;
                 Assert.Equal(0xFF212121u, Pixel(w));
+                // 24-bit rows 5 pixels wide are 15 bytes padded to 16.
+                Drop(w, WriteAvi(1, 24, 5, 0, 5));
+                image_info frame = (image_info)Get(w, "image");
+                for (int i = 0; i < 10; i++)
+                {
+                    Assert.Equal(0xFF010101u, frame.argb_buff[i]);
+                }
             }));
         }
 
