@@ -1883,6 +1883,7 @@ namespace colga
 					img.UnlockBits( data_img );
 					// The bitmap is scaled to fill the page margins; it is always a single page.
 					e.Graphics.DrawImage( img, e.MarginBounds );
+					img.Dispose();
 					e.HasMorePages = false;
 
 					if( im != null ) im.Dispose();

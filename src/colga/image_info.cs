@@ -504,6 +504,8 @@ namespace colga
                 image.Dispose();
                 image = argb;
             }
+            // The using releases image even when Save throws, e.g. for a folder that cannot be written.
+            using (image)
             switch (file_format)
             {
                 case IMGFMT.JPEG:
@@ -583,10 +585,6 @@ namespace colga
                     data.SetData("colga.Image", new Bitmap(image));
                     Clipboard.SetDataObject(data, true);
                     break;
-            }
-            if (image != null)
-            {
-                image.Dispose();
             }
         }
 
