@@ -70,7 +70,7 @@ namespace colga
             _iobuf* fp;
             fixed (byte* name = c_string(filename), mode = c_string("wb"), ver = c_string("1.6.39"))
             {
-                if (Module1.fopen_s(&fp, (sbyte*) name, (sbyte*) mode) != 0) return;
+                if (Module1.fopen_s(&fp, (sbyte*) name, (sbyte*) mode) != 0) throw new IOException(filename);
                 png_struct_def* png = Module1.png_create_write_struct((sbyte*) ver, null, null, null);
                 png_info_def* info = Module1.png_create_info_struct(png);
                 Module1.png_init_io(png, fp);

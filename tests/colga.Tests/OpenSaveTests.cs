@@ -84,6 +84,8 @@ namespace colga.Tests
                 Assert.Equal((src.image_type, IMGFMT.PNG, src.color_num, src == ii || src.image_type == IMGTYP.ARGB ? 1 : 0), (back.image_type, back.format, back.color_num, back.is_alpha));
                 Assert.Equal(Px(src), Px(back));
             }
+            // A folder that does not exist fails the save, as it does for bmp.
+            Assert.Throws<IOException>(() => ii.save_to_file(IMGFMT.PNG, Tmp("none/w.png")));
         }
 
         [Fact]
