@@ -1368,6 +1368,12 @@ namespace colga
 				return;
 			}
 			mdichild f = mdichild.lastActive;
+			// A file that is gone gets a message, as in the history, and the window keeps its image.
+			if( f.Text != "" && System.IO.File.Exists( f.Text ) == false ) {
+				System.Windows.Forms.MessageBox.Show( "ファイルが見つかりませんでした\n" + f.Text,
+					"ファイルの読み直し", System.Windows.Forms.MessageBoxButtons.OK );
+				return;
+			}
 			// The old image is disposed before it is reloaded from the same path, Text. If the
 			// reload fails, the window is closed.
 			if( f.image != null ) f.image.Dispose();

@@ -193,6 +193,42 @@ namespace colga.Tests
         }
 
         [Fact]
+        public void ReloadReadsTheFileAgainAndFailuresLeaveTheActiveWindowAsItWas()
+        {
+            string path = Tmp("reload.bmp"), shown = null;
+            Index256();
+            Index16();
+            File.Copy(Tmp("i8.bmp"), path, true);
+            File.WriteAllText(Tmp("text.bmp"), "not an image");
+            using (Form1 form = new Form1())
+            using (Timer answer = new Timer { Interval = 100 })
+            {
+                void Menu(string name, params object[] args) => typeof(Form1).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+                answer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.GetType().Name.Contains("MessageBox")) { shown = f.Text; f.Close(); return; }
+                };
+                answer.Start();
+                form.Show();
+                Menu("image_files_open", (object)new[] { path });
+                mdichild child = mdichild.lastActive;
+                Assert.Equal((3, 2), (child.image.width, child.image.height));
+                File.Copy(Tmp("i4.bmp"), path, true);
+                Menu("toolStripMenuItem001_Click", null, EventArgs.Empty);
+                Assert.Equal((IMGTYP.INDEX16, 3, 1), (child.image.image_type, child.image.width, child.image.height));
+                // A file that is gone is not read again, and the window keeps its image.
+                File.Delete(path);
+                Menu("toolStripMenuItem001_Click", null, EventArgs.Empty);
+                Assert.Equal(("ファイルの読み直し", 3), (shown, child.image.width));
+                // A file that is not an image opens no window, and the open one stays active.
+                Menu("image_files_open", (object)new[] { Tmp("text.bmp") });
+                Assert.Equal("エラー", shown);
+                Assert.Same(child, mdichild.lastActive);
+            }
+        }
+
+        [Fact]
         public void CopyToClipboardOpensAsClipboardImage()
         {
             image_info ii = Index256();
