@@ -57,8 +57,12 @@ namespace colga
 			{
 				container.Dispose();
 			}
-			// Clears lastActive on dispose so colour carry-over never reads a closed window.
-			mdichild.lastActive = null;
+			// Clears lastActive when it is this window, so colour carry-over never reads a closed
+			// window and a window that failed to open leaves the active one as it was.
+			if (mdichild.lastActive == this)
+			{
+				mdichild.lastActive = null;
+			}
 		}
 		private void InitializeComponent()
 		{
