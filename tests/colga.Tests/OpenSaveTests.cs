@@ -99,6 +99,9 @@ namespace colga.Tests
             ii = Open("map.tga", new byte[] { 0, 1, 1, 0, 0, 2, 0, 24 }, new byte[4], Le(2, 2, 1), new byte[] { 8, 0x20, 3, 2, 1, 6, 5, 4, 1, 0 });
             Assert.Equal((IMGTYP.INDEX16, 2), (ii.image_type, ii.color_num));
             Assert.Equal(new uint[] { 0xFF040506, 0xFF010203 }, Px(ii));
+            // Type 3, 16-bit grey and alpha bytes.
+            ii = Open("ga.tga", new byte[] { 0, 0, 3 }, new byte[9], Le(2, 2, 1), new byte[] { 16, 0x28, 0x80, 0xFF, 0x40, 0x80 });
+            Assert.Equal(new uint[] { 0xFF808080, 0x80404040 }, Px(ii));
         }
 
         [Fact]
@@ -161,14 +164,14 @@ namespace colga.Tests
         [Fact]
         public void ClosingAnEditedImageAsksToSaveAndCancellingTheSaveAsKeepsTheWindow()
         {
+            // A 1x1 32-bit icon: libgdiplus opens it, with a format that save_to_file cannot write.
+            byte[] icon = new[] { Le(2, 0, 1, 1), new byte[] { 1, 1, 0, 0 }, Le(2, 1, 32), Le(4, 48, 22, 40, 1, 2), Le(2, 1, 32), Le(4, 0, 0, 0, 0, 0, 0, 0xFF112233, 0) }.SelectMany(b => b).ToArray();
+            File.WriteAllBytes(Tmp("edited.ico"), icon);
+            File.Delete(Tmp("unsaved.bmp"));
             using (Form1 form = new Form1())
             using (Timer answer = new Timer { Interval = 100 })
             {
                 form.Show();
-                mdichild child = new mdichild { MdiParent = form, image = Index256(), Text = Tmp("unsaved.bmp") };
-                File.Delete(child.Text);
-                child.Show();
-                child.edit_change = 1;
                 bool cancelled = false;
                 // はい to the question, then the Save As dialog is closed without a name.
                 answer.Tick += delegate
@@ -182,13 +185,21 @@ namespace colga.Tests
                     }
                 };
                 answer.Start();
-                child.Close();
-                answer.Stop();
-                Assert.True(cancelled);
-                Assert.False(child.IsDisposed);
-                Assert.Equal(1, child.edit_change);
-                Assert.False(File.Exists(child.Text));
-                child.edit_change = 0;
+                // A window whose file is gone, and one whose format is only read.
+                foreach (string name in new[] { "unsaved.bmp", "edited.ico" })
+                {
+                    mdichild child = new mdichild { MdiParent = form, image = name.EndsWith("ico") ? new image_info(Tmp(name)) : Index256(), Text = Tmp(name) };
+                    child.Show();
+                    child.edit_change = 1;
+                    cancelled = false;
+                    child.Close();
+                    Assert.True(cancelled, name);
+                    Assert.False(child.IsDisposed);
+                    Assert.Equal(1, child.edit_change);
+                    child.edit_change = 0;
+                }
+                Assert.False(File.Exists(Tmp("unsaved.bmp")));
+                Assert.Equal(icon, File.ReadAllBytes(Tmp("edited.ico")));
             }
         }
 
