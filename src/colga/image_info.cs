@@ -741,13 +741,15 @@ namespace colga
                             float num12 = ((float) num4) / ((float) width);
                             int height = this.height;
                             float num13 = ((float) num5) / ((float) height);
+                            // The shorter side keeps at least one pixel, e.g. a 16x1 strip fitted to
+                            // 4x4 becomes 4x1.
                             if (num12 > num13)
                             {
-                                num4 = (width * num5) / height;
+                                num4 = Math.Max(1, (width * num5) / height);
                             }
                             else
                             {
-                                num5 = (height * num4) / width;
+                                num5 = Math.Max(1, (height * num4) / width);
                             }
                         }
                         else if (num3 == 2)

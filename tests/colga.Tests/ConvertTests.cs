@@ -152,6 +152,10 @@ namespace colga.Tests
             p.trim_calc();
             p.image_triming(c2.trim_left, c2.trim_top, c2.trim_width, c2.trim_height);
             Assert.Equal(new[] { 4, 4, 0 }, new[] { p.width, p.height, p.index_buff[15] });
+            // Fitting a 16x1 strip into 4x4 keeping the aspect leaves one row
+            c2.trim_mode = 0; c2.trim_1kotei_mode = 1; c2.trim_1size_type = 0; c2.trim_1width = 4; c2.trim_1height = 4;
+            Argb(16, 1, new uint[16]).trim_calc();
+            Assert.Equal(new[] { 4, 1 }, new[] { c2.trim_width, c2.trim_height });
         }
 
         [Fact]
