@@ -295,7 +295,8 @@ namespace colga
             else
             {
                 this.image_alloc(w, h, IMGTYP.ARGB, 0, IMGFMT.TGA);
-                this.masked_pixels_load(px, 0, w * ps, ps, tga_masks(bits, desc), bottom_up);
+                // 16-bit grey is a grey byte, then an alpha byte.
+                this.masked_pixels_load(px, 0, w * ps, ps, ((kind == 3) && (bits == 16)) ? new uint[] { 0xFF, 0xFF, 0xFF, 0xFF00 } : tga_masks(bits, desc), bottom_up);
             }
             this.image_load_end();
             return 0;
