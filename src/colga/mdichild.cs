@@ -564,7 +564,7 @@ namespace colga
 		{
 			// Mode 0 overwrites the current file only when it exists and its format is one that
 			// save_to_file writes (0 to 7). Otherwise the Save As dialog is shown.
-			if (mode == 0 && File.Exists(base.Text) && this.image.format <= IMGFMT.PVR)
+			if (mode == 0 && File.Exists(base.Text) && this.image.format <= (IMGFMT)7)
 			{
 				image_info img = this.image;
 				this.DoSaveFile(this, img, (int)img.format, base.Text);
