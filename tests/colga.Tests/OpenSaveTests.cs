@@ -30,6 +30,9 @@ namespace colga.Tests
             return new image_info(Tmp(name));
         }
 
+        // A private handler of form, as its menu or a drop calls it.
+        static void Call(Form1 form, string name, params object[] args) => typeof(Form1).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+
         static uint[] Px(image_info ii) => Enumerable.Range(0, ii.width * ii.height).Select(i => ii.get_pos_color(i)).ToArray();
 
         static byte[] Bmp(int bits, int w, int h, int ncol, params long[] pal) =>
@@ -214,7 +217,6 @@ namespace colga.Tests
             using (Form1 form = new Form1())
             using (Timer answer = new Timer { Interval = 100 })
             {
-                void Menu(string name, params object[] args) => typeof(Form1).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
                 answer.Tick += delegate
                 {
                     foreach (Form f in Application.OpenForms)
@@ -222,18 +224,18 @@ namespace colga.Tests
                 };
                 answer.Start();
                 form.Show();
-                Menu("image_files_open", (object)new[] { path });
+                Call(form, "image_files_open", (object)new[] { path });
                 mdichild child = mdichild.lastActive;
                 Assert.Equal((3, 2), (child.image.width, child.image.height));
                 File.Copy(Tmp("i4.bmp"), path, true);
-                Menu("toolStripMenuItem001_Click", null, EventArgs.Empty);
+                Call(form, "toolStripMenuItem001_Click", null, EventArgs.Empty);
                 Assert.Equal((IMGTYP.INDEX16, 3, 1), (child.image.image_type, child.image.width, child.image.height));
                 // A file that is gone is not read again, and the window keeps its image.
                 File.Delete(path);
-                Menu("toolStripMenuItem001_Click", null, EventArgs.Empty);
+                Call(form, "toolStripMenuItem001_Click", null, EventArgs.Empty);
                 Assert.Equal(("ファイルの読み直し", 3), (shown, child.image.width));
                 // A file that is not an image opens no window, and the open one stays active.
-                Menu("image_files_open", (object)new[] { Tmp("text.bmp") });
+                Call(form, "image_files_open", (object)new[] { Tmp("text.bmp") });
                 Assert.Equal("エラー", shown);
                 Assert.Same(child, mdichild.lastActive);
             }
@@ -246,7 +248,7 @@ namespace colga.Tests
             using (Form1 form = new Form1())
             {
                 mdichild.lastActive = new mdichild { image = ii };
-                typeof(Form1).GetMethod("toolStripMenuItem102_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Call(form, "toolStripMenuItem102_Click", null, EventArgs.Empty);
                 mdichild.lastActive = null;
                 image_info clip = new image_info((string)null);
                 Assert.Equal((IMGFMT.CLIPBOARD, IMGTYP.ARGB), (clip.format, clip.image_type));
