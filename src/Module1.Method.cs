@@ -22,7 +22,7 @@ static unsafe partial class Module1
     /// red-difference. The two difference terms are offset by 128, so they lie roughly in 0..255.
     /// For pure white (0xFFFFFFFF), luma is about 255 and both differences are about 128.
     /// </summary>
-    internal static unsafe void gh(System.UInt32 argb, float* wxyz)
+    internal static unsafe void argb_to_wxyz(System.UInt32 argb, float* wxyz)
     {
         System.UInt32 red = ((argb >> 0x10) & 255);
         System.UInt32 green = ((argb >> 8) & 255);
@@ -40,11 +40,11 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Does the same split as gh but reads brightness and colour difference from the precomputed
-    /// wxyz_work table rather than computing them. wxyz_work must already hold a full 2^24-entry
-    /// table, because there is no bounds or null check here.
+    /// Does the same split as argb_to_wxyz but reads brightness and colour difference from the
+    /// precomputed wxyz_work table rather than computing them. wxyz_work must already hold a full
+    /// 2^24-entry table, because there is no bounds or null check here.
     /// </summary>
-    internal static unsafe void gi(uint argb, float* wxyz)
+    internal static unsafe void argb_to_wxyz_work(uint argb, float* wxyz)
     {
         *(float*)wxyz = (float)(byte)(argb >> 0x18);
         // The lookup table is indexed by the low 24 bits of the colour, and each entry holds three
@@ -68,11 +68,11 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Reverses gh: it turns alpha, brightness and the two colour differences back into packed
-    /// ARGB. Each channel is truncated toward zero and then clamped to 0..255, so values pushed out
-    /// of range by rounding or edits saturate instead of wrapping.
+    /// Reverses argb_to_wxyz: it turns alpha, brightness and the two colour differences back into
+    /// packed ARGB. Each channel is truncated toward zero and then clamped to 0..255, so values
+    /// pushed out of range by rounding or edits saturate instead of wrapping.
     /// </summary>
-    internal static unsafe void gj(uint* argb, float* wxyz)
+    internal static unsafe void wxyz_to_argb(uint* argb, float* wxyz)
     {
         float luma = *(float*)(wxyz + 1);
         float cb = *(float*)(wxyz + 2) - 128f;
@@ -81,7 +81,7 @@ static unsafe partial class Module1
         float greenValue = ((luma - (cb * 0.3456f)) - (cr * 0.7145f));
         float blueValue = (cb * 1.771f) + luma;
         // The float-to-int casts truncate. A channel result of 254.9 becomes 254, so a round trip
-        // through gh can lose one step per channel.
+        // through argb_to_wxyz can lose one step per channel.
         int alpha = (int)*(float*)wxyz;
         int red = (int)redValue;
         int green = (int)greenValue;
@@ -97,7 +97,7 @@ static unsafe partial class Module1
     /// This is a qsort-style comparer on the first float of each record. NaN compares equal to
     /// everything, which can make the sort order unstable.
     /// </summary>
-    internal static unsafe int gk(void* left, void* right)
+    internal static unsafe int compare_float(void* left, void* right)
     {
         float first = *(float*)left;
         float second = *(float*)right;
@@ -117,7 +117,7 @@ static unsafe partial class Module1
     /// are then compared on the four floats at offsets 4, 8, 12 and 16, in that order, with the
     /// first difference deciding.
     /// </summary>
-    internal static unsafe int gl(void* left, void* right)
+    internal static unsafe int compare_colorgroup(void* left, void* right)
     {
         byte* first = (byte*)left;
         byte* second = (byte*)right;

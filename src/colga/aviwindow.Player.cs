@@ -61,13 +61,13 @@ namespace colga
                 return -1;
             }
             this.VFWIN_CloseAVIFile();
-            Module1.ck = file;
-            Module1.ca = stream;
-            Module1.cf = frames;
+            Module1.avi_file = file;
+            Module1.avi_stream = stream;
+            Module1.avi_getframe = frames;
             _AVISTREAMINFOW info;
             Module1.AVIStreamInfoW(stream, &info, sizeof(_AVISTREAMINFOW));
-            Module1.bx = Module1.AVIStreamLength(stream);
-            Module1.cn = 0;
+            Module1.avi_frame_count = Module1.AVIStreamLength(stream);
+            Module1.avi_frame_pos = 0;
             this.avi_fps = info.dwScale != 0 ? (double)info.dwRate / info.dwScale : 0.0;
             this.avi_filename = filename;
             this.VFWIN_SetFrameCore();
@@ -83,53 +83,53 @@ namespace colga
             switch (mode)
             {
                 case 0:
-                    Module1.cn = this.trackBar1.Value;
+                    Module1.avi_frame_pos = this.trackBar1.Value;
                     break;
                 case 1:
-                    Module1.cn = 0;
+                    Module1.avi_frame_pos = 0;
                     break;
                 case 2:
-                    if (Module1.cn > 0)
+                    if (Module1.avi_frame_pos > 0)
                     {
-                        Module1.cn--;
+                        Module1.avi_frame_pos--;
                     }
                     break;
                 case 3:
                     // backGroundWork advances the frames while bit 1 is set.
-                    if (Module1.cf != null)
+                    if (Module1.avi_getframe != null)
                     {
-                        Module1.cd |= 1;
+                        Module1.avi_play_mode |= 1;
                     }
                     break;
                 case 4:
-                    if (Module1.cn < Module1.bx - 1)
+                    if (Module1.avi_frame_pos < Module1.avi_frame_count - 1)
                     {
-                        Module1.cn++;
+                        Module1.avi_frame_pos++;
                     }
                     break;
                 case 5:
-                    Module1.cn = Module1.bx > 0 ? Module1.bx - 1 : 0;
+                    Module1.avi_frame_pos = Module1.avi_frame_count > 0 ? Module1.avi_frame_count - 1 : 0;
                     break;
                 case 6:
-                    Module1.cd &= -2;
-                    Module1.cn = 0;
+                    Module1.avi_play_mode &= -2;
+                    Module1.avi_frame_pos = 0;
                     break;
                 case 7:
-                    Module1.cd &= -2;
+                    Module1.avi_play_mode &= -2;
                     break;
             }
             this.VFWIN_SetFrameCore();
-            return Module1.cn;
+            return Module1.avi_frame_pos;
         }
 
         void VFWIN_Reflesh()
         {
-            int frame = Module1.cn;
-            tagBITMAPINFOHEADER* header = Module1.ce;
+            int frame = Module1.avi_frame_pos;
+            tagBITMAPINFOHEADER* header = Module1.avi_frame_header;
             // With no frame loaded (no file open) the labels go back to their empty texts.
             if (header != null)
             {
-                this.label1.Text = string.Format("{0:D4} / {1:D4}", frame, Module1.bx);
+                this.label1.Text = string.Format("{0:D4} / {1:D4}", frame, Module1.avi_frame_count);
                 this.label2.Text = string.Format("width:{0,4}  height:{1,4}  {2,2}bit  fps:{3:0.##}", header->biWidth, Math.Abs(header->biHeight), header->biBitCount, this.avi_fps);
             }
             else
@@ -157,7 +157,7 @@ namespace colga
             AVICOMPRESSOPTIONS options = default(AVICOMPRESSOPTIONS);
             AVICOMPRESSOPTIONS* optionList = &options;
             _AVISTREAMINFOW info;
-            IAVIStream* source = Module1.ca;
+            IAVIStream* source = Module1.avi_stream;
             Module1.AVIStreamInfoW(source, &info, sizeof(_AVISTREAMINFOW));
             fixed (char* name = this.saveFileDialog1.FileName)
             {
@@ -196,7 +196,7 @@ namespace colga
             }
             else
             {
-                for (int i = 0; i < Module1.bx; i++)
+                for (int i = 0; i < Module1.avi_frame_count; i++)
                 {
                     int size = 0;
                     Module1.AVIStreamRead(source, start + i, 1, null, 0, &size, null);
@@ -245,27 +245,27 @@ namespace colga
             uint start = 0;
             while (!base.IsDisposed)
             {
-                if ((Module1.cd & 1) == 0 || this.avi_fps <= 0.0)
+                if ((Module1.avi_play_mode & 1) == 0 || this.avi_fps <= 0.0)
                 {
                     shown = -1;
                     Module1.Sleep(10);
                     continue;
                 }
                 uint now = Module1.timeGetTime();
-                if (Module1.cn != shown)
+                if (Module1.avi_frame_pos != shown)
                 {
-                    first = shown = Module1.cn;
+                    first = shown = Module1.avi_frame_pos;
                     start = now;
                 }
                 int frame = first + (int)((now - start) * this.avi_fps / 1000.0);
                 if (frame > shown)
                 {
-                    if (frame >= Module1.bx - 1)
+                    if (frame >= Module1.avi_frame_count - 1)
                     {
-                        frame = Module1.bx - 1;
-                        Module1.cd &= -2;
+                        frame = Module1.avi_frame_count - 1;
+                        Module1.avi_play_mode &= -2;
                     }
-                    Module1.cn = shown = frame;
+                    Module1.avi_frame_pos = shown = frame;
                     this.backgroundWorker1.ReportProgress(frame);
                 }
                 Module1.Sleep(1);
@@ -275,7 +275,7 @@ namespace colga
         private void aviwindow_VisibleChanged(object sender, EventArgs e)
         {
             // A hidden window does not go on playing; the frame reached stays.
-            if (!base.Visible && (Module1.cd & 1) != 0)
+            if (!base.Visible && (Module1.avi_play_mode & 1) != 0)
             {
                 this.VFWIN_SetFrame(7);
             }

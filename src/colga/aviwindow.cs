@@ -85,9 +85,9 @@ namespace colga
             // AVIFileInit must precede any AVIFile call; the handles start cleared so
             // VFWIN_CloseAVIFile can tell what is open.
             Module1.AVIFileInit();
-            Module1.ck = null;
-            Module1.ca = null;
-            Module1.cf = null;
+            Module1.avi_file = null;
+            Module1.avi_stream = null;
+            Module1.avi_getframe = null;
         }
 
         void VFWIN_Close()
@@ -107,24 +107,24 @@ namespace colga
         /// </summary>
         void VFWIN_CloseAVIFile()
         {
-            if (Module1.cf != null)
+            if (Module1.avi_getframe != null)
             {
-                Module1.AVIStreamGetFrameClose(Module1.cf);
-                Module1.cf = null;
+                Module1.AVIStreamGetFrameClose(Module1.avi_getframe);
+                Module1.avi_getframe = null;
             }
-            if (Module1.ca != null)
+            if (Module1.avi_stream != null)
             {
-                Module1.AVIStreamRelease(Module1.ca);
-                Module1.ca = null;
+                Module1.AVIStreamRelease(Module1.avi_stream);
+                Module1.avi_stream = null;
             }
-            if (Module1.ck != null)
+            if (Module1.avi_file != null)
             {
-                Module1.AVIFileRelease(Module1.ck);
-                Module1.ck = null;
+                Module1.AVIFileRelease(Module1.avi_file);
+                Module1.avi_file = null;
             }
-            // ce points into memory owned by the frame decoder, so it is cleared once that decoder
+            // avi_frame_header points into memory owned by the frame decoder, so it is cleared once that decoder
             // is closed.
-            Module1.ce = null;
+            Module1.avi_frame_header = null;
             if (image != null)
             {
                 ((IDisposable)image).Dispose();
@@ -135,18 +135,18 @@ namespace colga
         void VFWIN_Setup()
         {
             // The slider runs from frame 0 to frame count minus one.
-            this.trackBar1.Maximum = Module1.bx - 1;
+            this.trackBar1.Maximum = Module1.avi_frame_count - 1;
             this.trackBar1.Value = 0;
         }
 
         void VFWIN_SetFrameCore()
         {
-            if (Module1.cf != null)
+            if (Module1.avi_getframe != null)
             {
-                Module1.ce = (tagBITMAPINFOHEADER*)Module1.AVIStreamGetFrame(Module1.cf, Module1.cn);
-                if (Module1.ce != null)
+                Module1.avi_frame_header = (tagBITMAPINFOHEADER*)Module1.AVIStreamGetFrame(Module1.avi_getframe, Module1.avi_frame_pos);
+                if (Module1.avi_frame_header != null)
                 {
-                    byte* header = (byte*)Module1.ce;
+                    byte* header = (byte*)Module1.avi_frame_header;
                     int headerSize = *(int*)header;
                     int width = *(int*)(header + 4);
                     int height = *(int*)(header + 8);
@@ -168,7 +168,7 @@ namespace colga
                         || ((long)width + 3) / 4 * 4 * height * 4 > int.MaxValue
                         || (knownBitCount && (colorsUsed < 0 || colorsUsed > 256)))
                     {
-                        MessageBox.Show(string.Concat("error:\nフレーム", Module1.cn), "AVIStreamGetFrames", MessageBoxButtons.OK);
+                        MessageBox.Show(string.Concat("error:\nフレーム", Module1.avi_frame_pos), "AVIStreamGetFrames", MessageBoxButtons.OK);
                         return;
                     }
                     byte* palette = header + headerSize;
@@ -199,7 +199,7 @@ namespace colga
                     int* frame = (int*)Module1.malloc((uint)(height * width << 2));
                     if (frame == null)
                     {
-                        MessageBox.Show(string.Concat("error:\nフレーム", Module1.cn), "AVIStreamGetFrames", MessageBoxButtons.OK);
+                        MessageBox.Show(string.Concat("error:\nフレーム", Module1.avi_frame_pos), "AVIStreamGetFrames", MessageBoxButtons.OK);
                         return;
                     }
                     if (0 < height)
@@ -268,14 +268,14 @@ namespace colga
                 }
                 else
                 {
-                    MessageBox.Show(string.Concat("error:\nフレーム", Module1.cn), "AVIStreamGetFrames", MessageBoxButtons.OK);
+                    MessageBox.Show(string.Concat("error:\nフレーム", Module1.avi_frame_pos), "AVIStreamGetFrames", MessageBoxButtons.OK);
                 }
             }
         }
 
         public int VFWIN_GetMode()
         {
-            return Module1.cd;
+            return Module1.avi_play_mode;
         }
 
         private void DisposeComponents()
@@ -565,37 +565,37 @@ namespace colga
 
         private void button1_MouseClick(object sender, MouseEventArgs e)
         {
-            int num = 0;
+            int frame = 0;
             if (sender == this.button1)
             {
-                num = this.VFWIN_SetFrame(1);
+                frame = this.VFWIN_SetFrame(1);
             }
             else if (sender == this.button2)
             {
-                num = this.VFWIN_SetFrame(2);
+                frame = this.VFWIN_SetFrame(2);
             }
             else if (sender == this.button3)
             {
-                num = this.VFWIN_SetFrame(3);
+                frame = this.VFWIN_SetFrame(3);
             }
             else if (sender == this.button4)
             {
-                num = this.VFWIN_SetFrame(4);
+                frame = this.VFWIN_SetFrame(4);
             }
             else if (sender == this.button5)
             {
-                num = this.VFWIN_SetFrame(5);
+                frame = this.VFWIN_SetFrame(5);
             }
             else if (sender == this.button6)
             {
-                num = this.VFWIN_SetFrame(6);
+                frame = this.VFWIN_SetFrame(6);
             }
             else if (sender == this.button7)
             {
-                num = this.VFWIN_SetFrame(7);
+                frame = this.VFWIN_SetFrame(7);
             }
             // Each button action returns the frame to show, and the slider follows it.
-            this.trackBar1.Value = num;
+            this.trackBar1.Value = frame;
             this.VFWIN_Reflesh();
         }
 
@@ -682,9 +682,9 @@ namespace colga
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

@@ -58,9 +58,10 @@ namespace colga
         }
 
         /// <summary>
-        /// One group per distinct colour in Module1.es; with transparency_mode 1 the alpha-0
-        /// colours form one locked group that sorts first (max_g -1) and never merges. Sets eg,
-        /// dt (ncol) and the first merge distance dx. Negative when there is nothing to reduce.
+        /// One group per distinct colour in Module1.color_groups; with transparency_mode 1 the
+        /// alpha-0 colours form one locked group that sorts first (max_g -1) and never merges. Sets
+        /// color_groups_left, color_groups_target (ncol) and the first merge_distance. Negative
+        /// when there is nothing to reduce.
         /// </summary>
         public unsafe int image_to_index_pre(int ncol, int mode)
         {
@@ -69,68 +70,68 @@ namespace colga
             {
                 return -1;
             }
-            colorgroup* es = (colorgroup*) Module1.malloc((uint) (n * 0x30));
+            colorgroup* groups = (colorgroup*) Module1.malloc((uint) (n * 0x30));
             bool lockTrans = clgbase.CLG.transparency_mode == 1;
             int k = 0;
             int tr = -1;
             for (int i = 0; i < n; i++)
             {
                 uint c = this.color[i];
-                set_group(es + k, c, this.color_cnt[i]);
+                set_group(groups + k, c, this.color_cnt[i]);
                 if (lockTrans && (c >> 24) == 0)
                 {
                     if (tr >= 0)
                     {
-                        Module1.gm(this, es, tr, k);
+                        Module1.merge_colorgroup(this, groups, tr, k);
                         continue;
                     }
                     tr = k;
-                    es[k].locked = 1;
+                    groups[k].locked = 1;
                 }
                 k++;
             }
             if (tr >= 0)
             {
-                es[tr].max_g = -1f;
+                groups[tr].max_g = -1f;
             }
-            Module1.es = es;
-            Module1.ek = k;
-            Module1.eg = k;
-            Module1.dt = ncol;
-            Module1.dx = 1f;
+            Module1.color_groups = groups;
+            Module1.color_groups_cnt = k;
+            Module1.color_groups_left = k;
+            Module1.color_groups_target = ncol;
+            Module1.merge_distance = 1f;
             return 0;
         }
 
         /// <summary>
-        /// One merge pass: sorts the groups with Module1.gl, merges every later group within dx
-        /// of each group (the luma order ends the scan), stops once dt groups are left, then
-        /// widens dx.
+        /// One merge pass: sorts the groups with Module1.compare_colorgroup, merges every later
+        /// group within merge_distance of each group (the luma order ends the scan), stops once
+        /// color_groups_target groups are left, then widens merge_distance.
         /// </summary>
         public unsafe void image_to_index_core()
         {
-            sort_groups(Module1.es, Module1.ek);
-            Module1.ek = Module1.eg;
-            int n = Module1.ek;
-            colorgroup* es = Module1.es;
-            for (int i = 0; i < n && Module1.eg > Module1.dt; i++)
+            sort_groups(Module1.color_groups, Module1.color_groups_cnt);
+            Module1.color_groups_cnt = Module1.color_groups_left;
+            int n = Module1.color_groups_cnt;
+            colorgroup* groups = Module1.color_groups;
+            for (int i = 0; i < n && Module1.color_groups_left > Module1.color_groups_target; i++)
             {
-                if (es[i].cnt == 0)
+                if (groups[i].cnt == 0)
                 {
                     continue;
                 }
                 for (int j = i + 1; j < n; j++)
                 {
-                    if (es[j].cnt == 0)
+                    if (groups[j].cnt == 0)
                     {
                         continue;
                     }
-                    if (this.diff_and_set_min_color2(this, i, j) < 0 || Module1.eg <= Module1.dt)
+                    if (this.diff_and_set_min_color2(this, i, j) < 0 || Module1.color_groups_left <= Module1.color_groups_target)
                     {
                         break;
                     }
                 }
             }
-            Module1.dx *= 1.25f;
+            Module1.merge_distance *= 1.25f;
         }
 
         /// <summary>
@@ -141,8 +142,8 @@ namespace colga
         /// </summary>
         public unsafe void image_to_index_post(int ncol, int mode)
         {
-            sort_groups(Module1.es, Module1.ek);
-            int k = Module1.eg;
+            sort_groups(Module1.color_groups, Module1.color_groups_cnt);
+            int k = Module1.color_groups_left;
             int size = Math.Max(k, 0x100);
             uint* pal = (uint*) Module1.malloc((uint) (size * 4));
             int* pcnt = (int*) Module1.malloc((uint) (size * 4));
@@ -154,9 +155,9 @@ namespace colga
                 pcnt[g] = 0;
                 if (g < k)
                 {
-                    colorgroup* gr = Module1.es + g;
+                    colorgroup* gr = Module1.color_groups + g;
                     pal[g] = ((uint) (gr->ave_a + 0.5f) << 24) | ((uint) (gr->ave_r + 0.5f) << 16) | ((uint) (gr->ave_g + 0.5f) << 8) | (uint) (gr->ave_b + 0.5f);
-                    Module1.gi(pal[g], pw + (g * 4));
+                    Module1.argb_to_wxyz_work(pal[g], pw + (g * 4));
                     if (gr->locked != 0)
                     {
                         locked = g;
@@ -167,7 +168,7 @@ namespace colga
             float* cw = (float*) Module1.malloc((uint) (n * 16));
             for (int i = 0; i < n; i++)
             {
-                Module1.gi(this.color[i], cw + (i * 4));
+                Module1.argb_to_wxyz_work(this.color[i], cw + (i * 4));
             }
             int dither = clgbase.CLG.dither_type;
             float level = clgbase.CLG.dither_level * 0.01f;
@@ -247,8 +248,8 @@ namespace colga
             this.free_buffers();
             Module1.free((void*) cw);
             Module1.free((void*) pw);
-            Module1.free((void*) Module1.es);
-            Module1.es = null;
+            Module1.free((void*) Module1.color_groups);
+            Module1.color_groups = null;
             this.index_buff = idx;
             this.color = pal;
             this.color_cnt = pcnt;
@@ -272,7 +273,7 @@ namespace colga
         private static unsafe void set_group(colorgroup* g, uint c, int cnt)
         {
             float* wxyz = stackalloc float[4];
-            Module1.gi(c, wxyz);
+            Module1.argb_to_wxyz_work(c, wxyz);
             g->locked = 0;
             g->max_a = wxyz[0];
             g->max_g = wxyz[1];
@@ -292,7 +293,7 @@ namespace colga
             {
                 a[i] = g[i];
             }
-            Array.Sort(a, (x, y) => Module1.gl(&x, &y));
+            Array.Sort(a, (x, y) => Module1.compare_colorgroup(&x, &y));
             for (int i = 0; i < n; i++)
             {
                 g[i] = a[i];

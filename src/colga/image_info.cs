@@ -229,12 +229,12 @@ namespace colga
         private unsafe int diff_and_set_min_color2(image_info ii, int idx1, int idx2)
         {
             colorgroup* numPtr2;
-            colorgroup* pColGroup = (colorgroup*) (((byte*) Module1.es) + (idx1 * 0x30));
-            colorgroup* numPtr = numPtr2 = (colorgroup*) (((byte*) Module1.es) + (idx2 * 0x30));
+            colorgroup* pColGroup = (colorgroup*) (((byte*) Module1.color_groups) + (idx1 * 0x30));
+            colorgroup* numPtr = numPtr2 = (colorgroup*) (((byte*) Module1.color_groups) + (idx2 * 0x30));
             if (pColGroup->locked == 0 && numPtr2->locked == 0)
             {
                 float num = numPtr->max_g - pColGroup->max_g;
-                if (Module1.dx < num)
+                if (Module1.merge_distance < num)
                 {
                     return -1;
                 }
@@ -242,10 +242,10 @@ namespace colga
                 float num3 = numPtr->max_b - pColGroup->max_b;
                 float num4 = numPtr->max_a - pColGroup->max_a;
                 float num5 = ((num2 * num2) + (num * num)) + (num3 * num3) + (num4 * num4);
-                float num6 = Module1.dx;
+                float num6 = Module1.merge_distance;
                 if ((num6 * num6) >= num5)
                 {
-                    Module1.gm(ii, Module1.es, idx1, idx2);
+                    Module1.merge_colorgroup(ii, Module1.color_groups, idx1, idx2);
                     return 1;
                 }
                 return 0;
@@ -356,13 +356,13 @@ namespace colga
             }
             else
             {
-                if (Module1.eg > Module1.dt)
+                if (Module1.color_groups_left > Module1.color_groups_target)
                 {
                     do
                     {
                         this.image_to_index_core();
                     }
-                    while (Module1.eg > Module1.dt);
+                    while (Module1.color_groups_left > Module1.color_groups_target);
                 }
                 this.image_to_index_post(ncol, 0);
             }

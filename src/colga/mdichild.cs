@@ -50,7 +50,7 @@ namespace colga
 			}
 			this.hRC = mdichild.gl_context_create(this.panel2, out this.hDC);
 		}
-		private void iw()
+		private void DisposeComponents()
 		{
 			IContainer container = this.components;
 			if (container != null)
@@ -641,7 +641,7 @@ namespace colga
 			{
 				try
 				{
-					this.iw();
+					this.DisposeComponents();
 				}
 				finally
 				{

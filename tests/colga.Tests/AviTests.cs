@@ -16,7 +16,7 @@ namespace colga.Tests
         static object Call(object o, string name, params object[] args) => o.GetType().GetMethod(name, Any).Invoke(o, args);
         static string Text(aviwindow w, string label) => ((Label)Get(w, label)).Text;
         static uint Pixel(aviwindow w) => ((image_info)Get(w, "image")).argb_buff[0];
-        static int Frame => (int)typeof(aviwindow).Assembly.GetType("Module1").GetField("cn", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        static int Frame => (int)typeof(aviwindow).Assembly.GetType("Module1").GetField("avi_frame_pos", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
         // An uncompressed AVI, width x 2 pixels, 'bits' per pixel (8 with a grey palette, or 24),
         // whose frame k has every pixel byte k * 16 + 1 and every row padding byte 0xFF;
