@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Diagnostics;
 using System.Threading;
-using d;
+using CrtImplementationDetails;
 using System;
 using System.Runtime.InteropServices;
 using System.Security;
@@ -10,7 +10,7 @@ using System.Security;
 static partial class Module1
 {
     [SecuritySafeCritical]
-    internal static unsafe System.Guid gr(_GUID* guid)
+    internal static unsafe System.Guid guid_from_native(_GUID* guid)
     {
         // Rebuilds a System.Guid field by field from the native layout: a 32-bit value, two 16-bit
         // values, then eight single bytes.
@@ -36,7 +36,7 @@ static partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe int gu(void* cookie)
+    internal static unsafe int do_nothing(void* cookie)
     {
         GC.KeepAlive(int.MaxValue);
         return 0;
@@ -47,7 +47,7 @@ static partial class Module1
     internal static bool gx()
     {
         int result;
-        if (gv() && !fj || gw() && !fq && __scrt_current_native_startup_state == default(__scrt_native_startup_state))
+        if (default_domain_done_get() && !fj || native_not_initialized() && !fq && __scrt_current_native_startup_state == default(__scrt_native_startup_state))
         {
             result = 1;
         }
@@ -59,38 +59,38 @@ static partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool gy()
+    internal static bool is_default_domain_done()
     {
-        return fh;
+        return default_domain_done;
     }
 
-    internal static void gn()
+    internal static void do_nothing()
     {
     }
 
-    internal static void gq(EventHandler handler)
+    internal static void register_module_uninitializer(EventHandler handler)
     {
         ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
-    internal static void go(Exception innerException, Exception nestedException)
+    internal static void throw_nested_module_load_exception(Exception innerException, Exception nestedException)
     {
         throw new ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
-    internal static void gp(string errorMessage)
+    internal static void throw_module_load_exception(string errorMessage)
     {
         throw new ModuleLoadException(errorMessage);
     }
 
-    internal static void gp(string errorMessage, Exception innerException)
+    internal static void throw_module_load_exception(string errorMessage, Exception innerException)
     {
         throw new ModuleLoadException(errorMessage, innerException);
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe bq* hx(bq* a, string t)
+    internal static unsafe string_handle* string_handle_set(string_handle* a, string t)
     {
         // The support block's first 32-bit word holds a GCHandle to the current error-message
         // string. This code assumes a 32-bit process.
@@ -102,7 +102,7 @@ static partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void hy(bq* a)
+    internal static unsafe void string_handle_free(string_handle* a)
     {
         IntPtr pointer = new IntPtr(*(int*)a);
         GCHandle handle = (GCHandle)pointer;
@@ -111,12 +111,12 @@ static partial class Module1
     }
 
     /// <summary>
-    /// Allocates an empty handle and stores it in the block. It must be paired with hy, which frees
-    /// the handle and zeroes the word.
+    /// Allocates an empty handle and stores it in the block. It must be paired with
+    /// string_handle_free, which frees the handle and zeroes the word.
     /// </summary>
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe bq* hz(bq* a)
+    internal static unsafe string_handle* string_handle_alloc(string_handle* a)
     {
         IntPtr handle = (IntPtr)GCHandle.Alloc(null);
         *(int*)a = handle.ToInt32();
@@ -124,16 +124,16 @@ static partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe LanguageSupport* ht(LanguageSupport* support)
+    internal static unsafe LanguageSupport* language_support_create(LanguageSupport* support)
     {
-        hz((bq*)support);
+        string_handle_alloc((string_handle*)support);
         return support;
     }
 
     [SecurityCritical]
-    internal static unsafe void hu(LanguageSupport* support)
+    internal static unsafe void language_support_free(LanguageSupport* support)
     {
-        hy((bq*)support);
+        string_handle_free((string_handle*)support);
     }
 
     /// <summary>
@@ -143,76 +143,78 @@ static partial class Module1
     [DebuggerStepThrough]
     [SecurityCritical]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void hv(LanguageSupport* support)
+    internal static unsafe void language_support_initialize(LanguageSupport* support)
     {
         bool counted = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            hx((bq*)support, "The C++ module failed to load.\n");
+            string_handle_set((string_handle*)support, "The C++ module failed to load.\n");
             // The increment sits in a finally inside a constrained region, so it cannot be
-            // interrupted halfway. The counted flag then records exactly whether hs must undo it.
+            // interrupted halfway. The counted flag then records exactly whether
+            // cleanup_after_failure must undo it.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
             }
             finally
             {
-                Interlocked.Increment(ref fk);
+                Interlocked.Increment(ref module_ref_count);
                 counted = true;
             }
-            hn(support);
+            initialize_module(support);
         }
         catch (Exception e)
         {
             // The count is rolled back only if it was raised, so an early failure does not drive
-            // fk below its true value.
+            // module_ref_count below its true value.
             if (counted)
             {
-                hs(support, e);
+                cleanup_after_failure(support, e);
             }
-            gp(hw((bq*)support), e);
+            throw_module_load_exception(string_handle_get((string_handle*)support), e);
         }
         catch
         {
             if (counted)
             {
-                hs(support, null);
+                cleanup_after_failure(support, null);
             }
-            gp(hw((bq*)support), null);
+            throw_module_load_exception(string_handle_get((string_handle*)support), null);
         }
     }
 
     /// <summary>
-    /// Undoes the reference taken in hv and runs the exit callbacks. If this cleanup itself throws,
-    /// the exception is raised wrapping both the original and the new one.
+    /// Undoes the reference taken in language_support_initialize and runs the exit callbacks. If
+    /// this cleanup itself throws, the exception is raised wrapping both the original and the new
+    /// one.
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static unsafe void hs(LanguageSupport* support, Exception innerException)
+    internal static unsafe void cleanup_after_failure(LanguageSupport* support, Exception innerException)
     {
         try
         {
-            bool lastReference = Interlocked.Decrement(ref fk) == 0;
-            ho();
+            bool lastReference = Interlocked.Decrement(ref module_ref_count) == 0;
+            uninitialize_app_domain();
             if (lastReference)
             {
-                hq();
+                last_reference_released();
             }
         }
         catch (Exception c)
         {
-            go(innerException, c);
+            throw_nested_module_load_exception(innerException, c);
         }
         catch
         {
-            go(innerException, null);
+            throw_nested_module_load_exception(innerException, null);
         }
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string hw(bq* a)
+    internal static unsafe string string_handle_get(string_handle* a)
     {
         IntPtr pointer = new IntPtr(*(int*)a);
         GCHandle handle = (GCHandle)pointer;
@@ -221,33 +223,33 @@ static partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void hm(LanguageSupport* support)
+    internal static unsafe void initialize_uninitializer(LanguageSupport* support)
     {
-        hx((bq*)support, "The C++ module failed to load during registration for the unload events.\n");
-        gq(new EventHandler(hr));
+        string_handle_set((string_handle*)support, "The C++ module failed to load during registration for the unload events.\n");
+        register_module_uninitializer(new EventHandler(domain_unload));
     }
 
     [SecurityCritical]
-    internal static void ho()
+    internal static void uninitialize_app_domain()
     {
         _app_exit_callback();
     }
 
     /// <summary>
     /// Runs the process exit callbacks and clears the startup flags. The C runtime is shut down
-    /// only if fn shows this module started it, and the native state is then reset so a later start
-    /// is seen as fresh.
+    /// only if native_started shows this module started it, and the native state is then reset so a
+    /// later start is seen as fresh.
     /// </summary>
     [SecurityCritical]
-    internal static unsafe int hp(void* cookie)
+    internal static unsafe int uninitialize_default_domain(void* cookie)
     {
         _exit_callback();
         fj = false;
-        if (fn)
+        if (native_started)
         {
             _cexit();
             __scrt_current_native_startup_state = default(__scrt_native_startup_state);
-            fn = false;
+            native_started = false;
         }
         fq = false;
         return 0;

@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Diagnostics;
 using System.Threading;
-using d;
+using CrtImplementationDetails;
 using System;
 using System.Runtime.InteropServices;
 
@@ -164,23 +164,24 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// This is the unload handler. The exchange on ff makes sure the body runs at most once, even
-    /// when several unload events arrive. It only runs once fl shows initialisation has happened.
+    /// This is the unload handler. The exchange on uninitialized makes sure the body runs at most
+    /// once, even when several unload events arrive. It only runs once initialized shows
+    /// initialisation has happened.
     /// </summary>
     [System.Security.SecurityCritical]
     [PrePrepareMethod]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-    internal static void hr(object A_0, System.EventArgs A_1)
+    internal static void domain_unload(object sender, System.EventArgs e)
     {
-        if (fl != 0 && Interlocked.Exchange(ref ff, 1) == 0)
+        if (initialized != 0 && Interlocked.Exchange(ref uninitialized, 1) == 0)
         {
             // The count is decremented before the exit callbacks run, so that only the holder of
-            // the last reference runs hq afterwards.
-            bool lastReference = (Interlocked.Decrement(ref fk) == 0);
-            ho();
+            // the last reference runs last_reference_released afterwards.
+            bool lastReference = (Interlocked.Decrement(ref module_ref_count) == 0);
+            uninitialize_app_domain();
             if (lastReference)
             {
-                hq();
+                last_reference_released();
             }
         }
     }
@@ -188,10 +189,10 @@ static unsafe partial class Module1
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ig()
+    internal static bool has_domain_object()
     {
         int result;
-        if (id() == null)
+        if (get_domain_object() == null)
         {
             result = 0;
         }
@@ -202,55 +203,55 @@ static unsafe partial class Module1
         return (byte)result != 0;
     }
 
-    internal static void ha()
+    internal static void reset_initialized()
     {
-        fl = (int)0;
+        initialized = (int)0;
     }
 
-    internal static void hb()
+    internal static void reset_uninitialized()
     {
-        ff = (int)0;
+        uninitialized = (int)0;
     }
 
-    internal static void hc()
+    internal static void reset_fo()
     {
         fo = false;
     }
 
-    internal static void hd()
+    internal static void reset_fp()
     {
         fp = default(Progress);
     }
 
-    internal static void he()
+    internal static void reset_fm()
     {
         fm = default(Progress);
     }
 
-    internal static void hf()
+    internal static void reset_fd()
     {
         fd = default(Progress);
     }
 
-    internal static void hg()
+    internal static void reset_fg()
     {
         fg = default(Progress);
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static unsafe void hi(LanguageSupport* support)
+    internal static unsafe void initialize_default_domain(LanguageSupport* support)
     {
-        hx((bq*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-        gz();
+        string_handle_set((string_handle*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        default_domain_done_set();
     }
 
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe System.ValueType ia()
+    internal static unsafe System.ValueType get_domain_handle()
     {
-        if (gd != null)
+        if (domain_handle != null)
         {
-            return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(gd));
+            return (System.ValueType)System.Runtime.InteropServices.GCHandle.FromIntPtr(new IntPtr(domain_handle));
         }
         return null;
     }
@@ -261,45 +262,45 @@ static unsafe partial class Module1
     /// </summary>
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static void ih()
+    internal static void domain_add_ref()
     {
-        if (ig() == false)
+        if (has_domain_object() == false)
         {
-            ib(new object());
-            ge = 0;
+            set_domain_object(new object());
+            domain_ref_count = 0;
         }
-        ge++;
+        domain_ref_count++;
     }
 
     /// <summary>
     /// The last release, when the count reaches zero, tears the domain object down. Calls must be
-    /// balanced with ih.
+    /// balanced with domain_add_ref.
     /// </summary>
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static void ij()
+    internal static void domain_release()
     {
-        ge--;
-        if (ge == 0)
+        domain_ref_count--;
+        if (domain_ref_count == 0)
         {
-            ie();
+            clear_domain_object();
         }
     }
 
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool ik()
+    internal static bool domain_enter()
     {
-        ih();
-        return ig();
+        domain_add_ref();
+        return has_domain_object();
     }
 
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static void il()
+    internal static void domain_leave()
     {
-        ij();
+        domain_release();
     }
 
     /// <summary>
@@ -312,28 +313,28 @@ static unsafe partial class Module1
     {
         bool expected = true;
         int result = 0;
-        if (ik() == expected)
+        if (domain_enter() == expected)
         {
             IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)128);
-            gb = (delegate*<void>*)EncodePointer((void*)table);
-            gf = gb;
+            __onexitbegin_m = (delegate*<void>*)EncodePointer((void*)table);
+            __onexitend_m = __onexitbegin_m;
             // The capacity of 32 must match the 128 bytes allocated above.
-            gc = (uint)32;
+            __exit_list_size = (uint)32;
             result = 1;
         }
         return result;
     }
 
     /// <summary>
-    /// Unlike _initatexit_m, this returns 1 even when ik fails, so the caller cannot tell that no
-    /// table was allocated.
+    /// Unlike _initatexit_m, this returns 1 even when domain_enter fails, so the caller cannot tell
+    /// that no table was allocated.
     /// </summary>
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
     internal static unsafe int _initatexit_app_domain()
     {
         bool expected = true;
-        if (ik() == expected)
+        if (domain_enter() == expected)
         {
             IntPtr table = System.Runtime.InteropServices.Marshal.AllocHGlobal((int)128);
             __onexitbegin_app_domain = (delegate*<void>*)EncodePointer((void*)table);
@@ -345,25 +346,25 @@ static unsafe partial class Module1
 
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe void ib(object value)
+    internal static unsafe void set_domain_object(object value)
     {
-        gd = null;
-        ic(value);
+        domain_handle = null;
+        store_domain_object(value);
     }
 
     [DebuggerStepThrough]
-    internal static System.ModuleHandle im()
+    internal static System.ModuleHandle get_module_handle()
     {
         return typeof(ThisModule).Module.ModuleHandle;
     }
 
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe delegate*<void*> io(delegate*<void*> methodToken)
+    internal static unsafe delegate*<void*> resolve_method_token(delegate*<void*> methodToken)
     {
         // The argument is a metadata token, not a real pointer. It is resolved against this module
         // to get a callable address.
-        System.RuntimeMethodHandle method = im().ResolveMethodHandle((int)methodToken);
+        System.RuntimeMethodHandle method = get_module_handle().ResolveMethodHandle((int)methodToken);
         return (delegate*<void*>)method.GetFunctionPointer().ToPointer();
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using d;
+using CrtImplementationDetails;
 
 // State and callbacks of the C++ module's start-up code that Module1.Custom.cs and
 // Module1.Method.cs refer to. No job runs this code.
@@ -13,69 +13,69 @@ static unsafe partial class Module1
     internal static bool fq;
 
     [FixedAddressValueType]
-    internal static bool fh;
+    internal static bool default_domain_done;
 
     [FixedAddressValueType]
-    internal static int fk;
+    internal static int module_ref_count;
 
     [FixedAddressValueType]
-    internal static bool fn;
+    internal static bool native_started;
 
     [FixedAddressValueType]
-    internal static delegate*<void>* gb;
+    internal static delegate*<void>* __onexitbegin_m;
 
     [FixedAddressValueType]
-    internal static delegate*<void>* gf;
+    internal static delegate*<void>* __onexitend_m;
 
     [FixedAddressValueType]
-    internal static uint gc;
+    internal static uint __exit_list_size;
 
     internal static uint __scrt_native_dllmain_reason = uint.MaxValue;
 
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
 
     [FixedAddressValueType]
-    internal static object gt;
+    internal static object domain_object;
 
-    internal static bool gv()
+    internal static bool default_domain_done_get()
     {
-        return fh;
+        return default_domain_done;
     }
 
-    internal static bool gw()
+    internal static bool native_not_initialized()
     {
         return __scrt_current_native_startup_state != __scrt_native_startup_state.initialized;
     }
 
-    internal static void hn(LanguageSupport* support)
+    internal static void initialize_module(LanguageSupport* support)
     {
-        hm(support);
-        fl = 1;
+        initialize_uninitializer(support);
+        initialized = 1;
     }
 
-    internal static void hq()
+    internal static void last_reference_released()
     {
-        gz();
+        default_domain_done_set();
     }
 
-    internal static void gz()
+    internal static void default_domain_done_set()
     {
-        fh = true;
+        default_domain_done = true;
     }
 
-    internal static object id()
+    internal static object get_domain_object()
     {
-        return gt;
+        return domain_object;
     }
 
-    internal static void ic(object value)
+    internal static void store_domain_object(object value)
     {
-        gt = value;
+        domain_object = value;
     }
 
-    internal static void ie()
+    internal static void clear_domain_object()
     {
-        gt = null;
+        domain_object = null;
     }
 
     internal static void _app_exit_callback()

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
 using System.Security;
-using d;
+using CrtImplementationDetails;
 
 static partial class Module1
 {
@@ -11,13 +11,13 @@ static partial class Module1
     internal static Progress fd;
 
     [FixedAddressValueType]
-    internal static int ff;
+    internal static int uninitialized;
 
     [FixedAddressValueType]
     internal static Progress fg;
 
     [FixedAddressValueType]
-    internal static int fl;
+    internal static int initialized;
 
     [FixedAddressValueType]
     internal static Progress fm;
@@ -32,10 +32,10 @@ static partial class Module1
     internal unsafe static delegate*<void>* __onexitend_app_domain;
 
     [FixedAddressValueType]
-    internal unsafe static void* gd;
+    internal unsafe static void* domain_handle;
 
     [FixedAddressValueType]
-    internal static int ge;
+    internal static int domain_ref_count;
 
     [FixedAddressValueType]
     internal static uint __exit_list_size_app_domain;

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 // Support types of the C++ module's start-up code (Module1.Custom.cs, Module1.Method.cs).
 // No job runs that code; these only let it compile.
-namespace d
+namespace CrtImplementationDetails
 {
     internal struct Progress
     {
@@ -11,7 +11,7 @@ namespace d
     }
 
     [StructLayout(LayoutKind.Sequential)]
-    internal struct bq
+    internal struct string_handle
     {
         public int handle;
     }
@@ -19,7 +19,7 @@ namespace d
     [StructLayout(LayoutKind.Sequential)]
     internal struct LanguageSupport
     {
-        public bq message;
+        public string_handle message;
     }
 
     internal sealed class ModuleUninitializer
