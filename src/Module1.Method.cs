@@ -205,12 +205,12 @@ static unsafe partial class Module1
 
     internal static void reset_initialized()
     {
-        initialized = (int)0;
+        initialized = 0;
     }
 
     internal static void reset_uninitialized()
     {
-        uninitialized = (int)0;
+        uninitialized = 0;
     }
 
     internal static void reset_fo()
@@ -319,7 +319,7 @@ static unsafe partial class Module1
             __onexitbegin_m = (delegate*<void>*)EncodePointer((void*)table);
             __onexitend_m = __onexitbegin_m;
             // The capacity of 32 must match the 128 bytes allocated above.
-            __exit_list_size = (uint)32;
+            __exit_list_size = 32;
             result = 1;
         }
         return result;

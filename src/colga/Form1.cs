@@ -1869,7 +1869,7 @@ namespace colga
 					// The drawing works on a copy of the image, so the ARGB conversion below
 					// leaves the displayed image untouched.
 					image_info im = new image_info( mdichild.lastActive.image );
-					if( im.image_type != 0 ) im.image_to_argb();
+					if( im.image_type != IMGTYP.ARGB ) im.image_to_argb();
 
 					Bitmap img = new Bitmap( im.width, im.height );
 					Rectangle rt = new Rectangle( 0, 0, im.width, im.height );

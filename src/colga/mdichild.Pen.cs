@@ -61,7 +61,7 @@ namespace colga
 				for (int px = Math.Max(left, 0); px < left + width && px < img.width; px++)
 				{
 					int pos = py * img.width + px;
-					if ((int)img.image_type != 0)
+					if (img.image_type != IMGTYP.ARGB)
 					{
 						img.index_buff[pos] = color_pos;
 					}

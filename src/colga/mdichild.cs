@@ -316,10 +316,10 @@ namespace colga
 				image_info lastImage = mdichild.lastActive.image;
 				if (lastImage != null)
 				{
-					if ((int)lastImage.image_type != 0)
+					if (lastImage.image_type != IMGTYP.ARGB)
 					{
 						image_info current = this.image;
-						if (current != null && (int)current.image_type == 0)
+						if (current != null && current.image_type == IMGTYP.ARGB)
 						{
 							int pos1 = mdichild.fpalette.color1_pos;
 							if (pos1 >= 0 && pos1 < lastImage.color_num)
@@ -340,7 +340,7 @@ namespace colga
 					else
 					{
 						image_info current = this.image;
-						if (current != null && (int)current.image_type != 0)
+						if (current != null && current.image_type != IMGTYP.ARGB)
 						{
 							// Going to a paletted image clears the palette positions and falls
 							// back to white and opaque black.
@@ -442,7 +442,7 @@ namespace colga
 			// callers keep their own defaults.
 			if (!secondary)
 			{
-				if ((int)this.image.image_type == 0)
+				if (this.image.image_type == IMGTYP.ARGB)
 				{
 					*colpos = 0;
 				}
@@ -455,7 +455,7 @@ namespace colga
 			}
 			else
 			{
-				if ((int)this.image.image_type == 0)
+				if (this.image.image_type == IMGTYP.ARGB)
 				{
 					*colpos = 1;
 				}
@@ -564,7 +564,7 @@ namespace colga
 		{
 			// Mode 0 overwrites the current file only when it exists and its format is one that
 			// save_to_file writes (0 to 7). Otherwise the Save As dialog is shown.
-			if (mode == 0 && File.Exists(base.Text) && this.image.format <= (IMGFMT)7)
+			if (mode == 0 && File.Exists(base.Text) && this.image.format <= IMGFMT.PVR)
 			{
 				image_info img = this.image;
 				this.DoSaveFile(this, img, (int)img.format, base.Text);
@@ -591,11 +591,11 @@ namespace colga
 			}
 			IMGFMT format = this.image.format;
 			// Format 9 defaults the dialog to bmp, and format 10 leaves the last filter choice.
-			if (format == (IMGFMT)9)
+			if (format == IMGFMT.UNKNOWN)
 			{
 				this.saveFileDialog1.FilterIndex = 1;
 			}
-			else if (format != (IMGFMT)10)
+			else if (format != IMGFMT.CLIPBOARD)
 			{
 				this.saveFileDialog1.FilterIndex = (int)format + 1;
 			}
