@@ -21,10 +21,10 @@ namespace colga
             {
                 return false;
             }
-            for (int num = 0; num < 24; num += 8)
+            for (int shift = 0; shift < 24; shift += 8)
             {
-                int num2 = ((int) ((col >> num) & 0xFF)) - ((int) ((clg.nuki_color >> num) & 0xFF));
-                if (Math.Abs(num2) > clg.nuki_range)
+                int diff = ((int) ((col >> shift) & 0xFF)) - ((int) ((clg.nuki_color >> shift) & 0xFF));
+                if (Math.Abs(diff) > clg.nuki_range)
                 {
                     return false;
                 }
@@ -35,17 +35,17 @@ namespace colga
         // One colour of modes 0-4 and 6; the same for a pixel and for a palette entry.
         private static uint color_one(uint col, int idx, int mode)
         {
-            uint num = (((((col >> 16) & 0xFF) * 299) + (((col >> 8) & 0xFF) * 587)) + ((col & 0xFF) * 114) + 500) / 1000;
+            uint luma = (((((col >> 16) & 0xFF) * 299) + (((col >> 8) & 0xFF) * 587)) + ((col & 0xFF) * 114) + 500) / 1000;
             switch (mode)
             {
                 case 0:
-                    return ((num << 24) | (col & 0xFFFFFF));
+                    return ((luma << 24) | (col & 0xFFFFFF));
                 case 1:
                     return (col | 0xFF000000);
                 case 2:
                     return is_nuki(col, idx) ? (col & 0xFFFFFF) : col;
                 case 3:
-                    return (((col & 0xFF000000) | (num << 16)) | (num << 8)) | num;
+                    return (((col & 0xFF000000) | (luma << 16)) | (luma << 8)) | luma;
                 case 4:
                     return (col ^ 0xFFFFFF);
                 case 6:
@@ -56,7 +56,7 @@ namespace colga
 
         public unsafe void color_one_calc(int mode)
         {
-            int num = this.width * this.height;
+            int npix = this.width * this.height;
             if (mode == 5)
             {
                 // The fill depends on the pixels' places, so a paletted image becomes ARGB first.
@@ -67,7 +67,7 @@ namespace colga
             {
                 if (mode != 7)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < npix; i++)
                     {
                         this.argb_buff[i] = color_one(this.argb_buff[i], -1, mode);
                     }
