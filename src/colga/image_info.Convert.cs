@@ -89,36 +89,36 @@ namespace colga
         // The first target entry changes places with entry 0; the pixels of any other target entry go to 0 too.
         private unsafe void nuki_to_palette0()
         {
-            int num = -1;
-            for (int i = 0; (i < this.color_num) && (num < 0); i++)
+            int target = -1;
+            for (int i = 0; (i < this.color_num) && (target < 0); i++)
             {
                 if (is_nuki(this.color[i], i))
                 {
-                    num = i;
+                    target = i;
                 }
             }
-            if (num < 0)
+            if (target < 0)
             {
                 return;
             }
-            uint num2 = this.color[0];
-            this.color[0] = this.color[num];
-            this.color[num] = num2;
-            int num3 = this.color_cnt[0];
-            this.color_cnt[0] = this.color_cnt[num];
-            this.color_cnt[num] = num3;
-            int num4 = this.width * this.height;
-            for (int j = 0; j < num4; j++)
+            uint col0 = this.color[0];
+            this.color[0] = this.color[target];
+            this.color[target] = col0;
+            int cnt0 = this.color_cnt[0];
+            this.color_cnt[0] = this.color_cnt[target];
+            this.color_cnt[target] = cnt0;
+            int npix = this.width * this.height;
+            for (int j = 0; j < npix; j++)
             {
-                int num5 = this.index_buff[j];
-                num5 = (num5 == num) ? 0 : ((num5 == 0) ? num : num5);
-                if ((num5 != 0) && is_nuki(this.color[num5], num5))
+                int idx = this.index_buff[j];
+                idx = (idx == target) ? 0 : ((idx == 0) ? target : idx);
+                if ((idx != 0) && is_nuki(this.color[idx], idx))
                 {
-                    this.color_cnt[num5]--;
+                    this.color_cnt[idx]--;
                     this.color_cnt[0]++;
-                    num5 = 0;
+                    idx = 0;
                 }
-                this.index_buff[j] = num5;
+                this.index_buff[j] = idx;
             }
         }
 
@@ -126,31 +126,31 @@ namespace colga
         private unsafe void border_color()
         {
             int width = this.width;
-            int num = width * this.height;
-            int[] numArray = new int[num];
-            bool[] flagArray = new bool[num];
-            int num2 = 0;
-            for (int i = 0; i < num; i++)
+            int npix = width * this.height;
+            int[] queue = new int[npix];
+            bool[] filled = new bool[npix];
+            int tail = 0;
+            for (int i = 0; i < npix; i++)
             {
                 if ((this.argb_buff[i] >> 24) != 0)
                 {
-                    flagArray[i] = true;
-                    numArray[num2++] = i;
+                    filled[i] = true;
+                    queue[tail++] = i;
                 }
             }
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < tail; j++)
             {
-                int num3 = numArray[j];
+                int cur = queue[j];
                 for (int k = 0; k < 4; k++)
                 {
-                    int num4 = (k == 0) ? (num3 - width) : ((k == 1) ? (num3 + width) : ((k == 2) ? (num3 - 1) : (num3 + 1)));
-                    if ((num4 < 0) || (num4 >= num) || ((k >= 2) && ((num4 / width) != (num3 / width))) || flagArray[num4])
+                    int next = (k == 0) ? (cur - width) : ((k == 1) ? (cur + width) : ((k == 2) ? (cur - 1) : (cur + 1)));
+                    if ((next < 0) || (next >= npix) || ((k >= 2) && ((next / width) != (cur / width))) || filled[next])
                     {
                         continue;
                     }
-                    flagArray[num4] = true;
-                    this.argb_buff[num4] = this.argb_buff[num3] & 0xFFFFFF;
-                    numArray[num2++] = num4;
+                    filled[next] = true;
+                    this.argb_buff[next] = this.argb_buff[cur] & 0xFFFFFF;
+                    queue[tail++] = next;
                 }
             }
         }
