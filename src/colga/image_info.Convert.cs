@@ -158,30 +158,30 @@ namespace colga
         // Weights along one axis: bilinear when enlarging, area average when reducing.
         private static double[][] scaling_weight(int src, int dst, int[] first)
         {
-            double[][] numArray = new double[dst][];
+            double[][] weights = new double[dst][];
             for (int i = 0; i < dst; i++)
             {
                 if (dst >= src)
                 {
-                    double num = Math.Min(Math.Max((((i + 0.5) * src) / dst) - 0.5, 0.0), (double) (src - 1));
-                    first[i] = Math.Min((int) num, Math.Max(src - 2, 0));
-                    double num2 = num - first[i];
-                    numArray[i] = (src > 1) ? new double[] { 1.0 - num2, num2 } : new double[] { 1.0 };
+                    double pos = Math.Min(Math.Max((((i + 0.5) * src) / dst) - 0.5, 0.0), (double) (src - 1));
+                    first[i] = Math.Min((int) pos, Math.Max(src - 2, 0));
+                    double frac = pos - first[i];
+                    weights[i] = (src > 1) ? new double[] { 1.0 - frac, frac } : new double[] { 1.0 };
                 }
                 else
                 {
-                    double num3 = (((double) i) * src) / dst;
-                    double num4 = (((double) (i + 1)) * src) / dst;
-                    first[i] = (int) num3;
-                    int num5 = Math.Min((int) Math.Ceiling(num4), src);
-                    numArray[i] = new double[num5 - first[i]];
-                    for (int j = first[i]; j < num5; j++)
+                    double start = (((double) i) * src) / dst;
+                    double end = (((double) (i + 1)) * src) / dst;
+                    first[i] = (int) start;
+                    int stop = Math.Min((int) Math.Ceiling(end), src);
+                    weights[i] = new double[stop - first[i]];
+                    for (int j = first[i]; j < stop; j++)
                     {
-                        numArray[i][j - first[i]] = (Math.Min(num4, (double) (j + 1)) - Math.Max(num3, (double) j)) / (num4 - num3);
+                        weights[i][j - first[i]] = (Math.Min(end, (double) (j + 1)) - Math.Max(start, (double) j)) / (end - start);
                     }
                 }
             }
-            return numArray;
+            return weights;
         }
 
         public unsafe void image_scaling(int new_w, int new_h)
@@ -196,59 +196,59 @@ namespace colga
             if (this.image_type != IMGTYP.ARGB)
             {
                 // With パレットを保持する paletted images keep their indexes: the nearest source pixel.
-                int* numPtr = (int*) Module1.malloc((uint) ((new_w * new_h) * 4));
+                int* idx = (int*) Module1.malloc((uint) ((new_w * new_h) * 4));
                 for (int i = 0; i < new_h; i++)
                 {
-                    int num = (((i * 2) + 1) * height) / (new_h * 2);
+                    int sy = (((i * 2) + 1) * height) / (new_h * 2);
                     for (int j = 0; j < new_w; j++)
                     {
-                        numPtr[(i * new_w) + j] = this.index_buff[(num * width) + ((((j * 2) + 1) * width) / (new_w * 2))];
+                        idx[(i * new_w) + j] = this.index_buff[(sy * width) + ((((j * 2) + 1) * width) / (new_w * 2))];
                     }
                 }
                 Module1.free((void*) this.index_buff);
-                this.index_buff = numPtr;
+                this.index_buff = idx;
             }
             else
             {
                 int[] first = new int[new_w];
-                int[] numArray2 = new int[new_h];
-                double[][] numArray3 = scaling_weight(width, new_w, first);
-                double[][] numArray4 = scaling_weight(height, new_h, numArray2);
-                double[] numArray5 = new double[(new_w * height) * 4];
+                int[] firstY = new int[new_h];
+                double[][] weightX = scaling_weight(width, new_w, first);
+                double[][] weightY = scaling_weight(height, new_h, firstY);
+                double[] horiz = new double[(new_w * height) * 4];
                 for (int k = 0; k < height; k++)
                 {
                     for (int m = 0; m < new_w; m++)
                     {
-                        for (int n = 0; n < numArray3[m].Length; n++)
+                        for (int n = 0; n < weightX[m].Length; n++)
                         {
-                            uint num2 = this.argb_buff[((k * width) + first[m]) + n];
-                            for (int num3 = 0; num3 < 4; num3++)
+                            uint c = this.argb_buff[((k * width) + first[m]) + n];
+                            for (int ch = 0; ch < 4; ch++)
                             {
-                                numArray5[(((k * new_w) + m) * 4) + num3] += numArray3[m][n] * ((num2 >> (num3 * 8)) & 0xFF);
+                                horiz[(((k * new_w) + m) * 4) + ch] += weightX[m][n] * ((c >> (ch * 8)) & 0xFF);
                             }
                         }
                     }
                 }
-                uint* numPtr2 = (uint*) Module1.malloc((uint) ((new_w * new_h) * 4));
-                for (int num4 = 0; num4 < new_h; num4++)
+                uint* argb = (uint*) Module1.malloc((uint) ((new_w * new_h) * 4));
+                for (int y = 0; y < new_h; y++)
                 {
-                    for (int num5 = 0; num5 < new_w; num5++)
+                    for (int x = 0; x < new_w; x++)
                     {
-                        uint num6 = 0;
-                        for (int num7 = 0; num7 < 4; num7++)
+                        uint pixel = 0;
+                        for (int ch = 0; ch < 4; ch++)
                         {
-                            double num8 = 0.5;
-                            for (int num9 = 0; num9 < numArray4[num4].Length; num9++)
+                            double sum = 0.5;
+                            for (int n = 0; n < weightY[y].Length; n++)
                             {
-                                num8 += numArray4[num4][num9] * numArray5[((((numArray2[num4] + num9) * new_w) + num5) * 4) + num7];
+                                sum += weightY[y][n] * horiz[((((firstY[y] + n) * new_w) + x) * 4) + ch];
                             }
-                            num6 |= ((uint) Math.Min((int) num8, 0xFF)) << (num7 * 8);
+                            pixel |= ((uint) Math.Min((int) sum, 0xFF)) << (ch * 8);
                         }
-                        numPtr2[(num4 * new_w) + num5] = num6;
+                        argb[(y * new_w) + x] = pixel;
                     }
                 }
                 Module1.free((void*) this.argb_buff);
-                this.argb_buff = numPtr2;
+                this.argb_buff = argb;
             }
             this.width = new_w;
             this.height = new_h;
