@@ -24,12 +24,12 @@ namespace colga
         {
             fs.Seek(0L, SeekOrigin.Begin);
             byte[] d = new byte[fs.Length];
-            int num = 0;
-            while (num < d.Length)
+            int pos = 0;
+            while (pos < d.Length)
             {
-                int n = fs.Read(d, num, d.Length - num);
+                int n = fs.Read(d, pos, d.Length - pos);
                 if (n <= 0) break;
-                num += n;
+                pos += n;
             }
             fs.Seek(0L, SeekOrigin.Begin);
             return d;
@@ -72,10 +72,10 @@ namespace colga
                 return;
             }
             this.index_buff = (int*) Module1.malloc((uint) ((w * h) * 4));
-            int num = (ncol < 0x100) ? 0x100 : ncol;
-            this.color = (uint*) Module1.malloc((uint) (num * 4));
-            this.color_cnt = (int*) Module1.malloc((uint) (num * 4));
-            for (int i = 0; i < num; i++)
+            int size = (ncol < 0x100) ? 0x100 : ncol;
+            this.color = (uint*) Module1.malloc((uint) (size * 4));
+            this.color_cnt = (int*) Module1.malloc((uint) (size * 4));
+            for (int i = 0; i < size; i++)
             {
                 this.color[i] = 0xFF000000;
                 this.color_cnt[i] = 0;
@@ -85,10 +85,10 @@ namespace colga
         // Counts the palette and sets is_alpha when a pixel or palette entry is not opaque.
         private unsafe void image_load_end()
         {
-            int num = (this.image_type == IMGTYP.ARGB) ? (this.width * this.height) : this.color_num;
+            int count = (this.image_type == IMGTYP.ARGB) ? (this.width * this.height) : this.color_num;
             uint* p = (this.image_type == IMGTYP.ARGB) ? this.argb_buff : this.color;
             this.set_color_cnt();
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 if ((p[i] >> 24) != 0xFF) this.is_alpha = 1;
             }
