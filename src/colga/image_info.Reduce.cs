@@ -19,10 +19,10 @@ namespace colga
             {
                 return 0;
             }
-            int num = this.width * this.height;
+            int npix = this.width * this.height;
             Dictionary<uint, int> colors = new Dictionary<uint, int>();
-            int* idx = (int*) Module1.malloc((uint) (num * 4));
-            for (int i = 0; i < num; i++)
+            int* idx = (int*) Module1.malloc((uint) (npix * 4));
+            for (int i = 0; i < npix; i++)
             {
                 uint c = this.get_pos_color(i);
                 int k;
@@ -46,7 +46,7 @@ namespace colga
             {
                 col[pair.Value] = pair.Key;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < npix; i++)
             {
                 cnt[idx[i]]++;
             }
@@ -173,7 +173,7 @@ namespace colga
             int dither = clgbase.CLG.dither_type;
             float level = clgbase.CLG.dither_level * 0.01f;
             int w = this.width;
-            int num = w * this.height;
+            int npix = w * this.height;
             if (dither == 0)
             {
                 int* map = (int*) Module1.malloc((uint) (n * 4));
@@ -181,7 +181,7 @@ namespace colga
                 {
                     map[i] = (locked >= 0 && (this.color[i] >> 24) == 0) ? locked : nearest(cw + (i * 4), pw, k, locked);
                 }
-                for (int p = 0; p < num; p++)
+                for (int p = 0; p < npix; p++)
                 {
                     this.index_buff[p] = map[this.index_buff[p]];
                 }
@@ -239,7 +239,7 @@ namespace colga
                 }
                 Module1.free((void*) err);
             }
-            for (int p = 0; p < num; p++)
+            for (int p = 0; p < npix; p++)
             {
                 pcnt[this.index_buff[p]]++;
             }
