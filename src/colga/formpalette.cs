@@ -249,7 +249,7 @@ namespace colga
 			}
 			else {
 				string type;
-				int num;
+				int ncol;
 				if( img.image_type == IMGTYP.ARGB ) {
 					// ARGB は使われている色を数える
 					type = "ARGB";
@@ -257,15 +257,15 @@ namespace colga
 					unsafe {
 						for( int i = 0; i < img.width * img.height; i++ ) cols.Add( img.argb_buff[i] );
 					}
-					num = cols.Count;
+					ncol = cols.Count;
 				}
 				else {
 					type = ( img.image_type == IMGTYP.INDEX16 ) ? "16色パレット" : "256色パレット";
-					num = img.color_num;
+					ncol = img.color_num;
 				}
 				label3.Text = "サイズ : " + img.width + " x " + img.height + "\n"
 					+ "タイプ : " + type + "\n"
-					+ "色数 : " + num + "\n"
+					+ "色数 : " + ncol + "\n"
 					+ "倍率 : " + (int)( clgbase.zoom_table[img.zoom_scale_level] * 100 + 0.5f ) + "%";
 			}
 			panel1.Invalidate();
