@@ -49,7 +49,6 @@ namespace colga
 
         public aviwindow()
         {
-            IntPtr intPtr;
             bool constructed = false;
             try
             {
@@ -59,10 +58,7 @@ namespace colga
                 if (primbuf == null)
                 {
                     Rectangle bounds = Screen.PrimaryScreen.Bounds;
-                    int width = bounds.Width;
-                    Rectangle rectangle = Screen.PrimaryScreen.Bounds;
-                    intPtr = new IntPtr((void*)Module1.malloc((uint)(rectangle.Height * width << 2)));
-                    aviwindow.primbuf = (uint*)intPtr.ToPointer();
+                    aviwindow.primbuf = (uint*)Module1.malloc((uint)(bounds.Height * bounds.Width << 2));
                 }
                 this.hRC = null;
                 this.VFWIN_Open();
@@ -533,16 +529,16 @@ namespace colga
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] strArray = e.Data.GetData(DataFormats.FileDrop) as string[];
+                string[] files = e.Data.GetData(DataFormats.FileDrop) as string[];
                 // Only the first of several dropped files is opened.
-                if (strArray.Length > 0)
+                if (files.Length > 0)
                 {
-                    string str = strArray[0];
+                    string fileName = files[0];
                     // Playback is stopped and the slider reset before the new file replaces the
                     // open one.
                     this.VFWIN_SetFrame(6);
                     this.trackBar1.Value = 0;
-                    if (this.VFWIN_OpenAVIFile(str) == 0)
+                    if (this.VFWIN_OpenAVIFile(fileName) == 0)
                     {
                         this.VFWIN_Setup();
                         this.VFWIN_Reflesh();
