@@ -26,43 +26,43 @@ namespace colga
 
         public unsafe image_info(image_info ii)
         {
-            int num4;
-            int num = ii.height * ii.width;
+            int index;
+            int pixelCount = ii.height * ii.width;
             if (ii.image_type != IMGTYP.ARGB)
             {
-                int num3;
-                this.index_buff = (int*) Module1.malloc((uint) (num * 4));
-                for (num3 = 0; num3 < num; num3++)
+                int pos;
+                this.index_buff = (int*) Module1.malloc((uint) (pixelCount * 4));
+                for (pos = 0; pos < pixelCount; pos++)
                 {
-                    this.index_buff[num3] = ii.index_buff[num3];
+                    this.index_buff[pos] = ii.index_buff[pos];
                 }
-                int num2 = ii.color_num;
-                if (num2 < 0x100)
+                int paletteSize = ii.color_num;
+                if (paletteSize < 0x100)
                 {
-                    num2 = 0x100;
+                    paletteSize = 0x100;
                 }
-                this.color = (uint*) Module1.malloc((uint) (num2 * 4));
-                this.color_cnt = (int*) Module1.malloc((uint) (num2 * 4));
-                for (num4 = 0; num4 < num2; num4++)
+                this.color = (uint*) Module1.malloc((uint) (paletteSize * 4));
+                this.color_cnt = (int*) Module1.malloc((uint) (paletteSize * 4));
+                for (index = 0; index < paletteSize; index++)
                 {
-                    if (num4 < ii.color_num)
+                    if (index < ii.color_num)
                     {
-                        this.color[num4] = ii.color[num4];
-                        this.color_cnt[num4] = ii.color_cnt[num4];
+                        this.color[index] = ii.color[index];
+                        this.color_cnt[index] = ii.color_cnt[index];
                     }
                     else
                     {
-                        this.color[num4] = 0;
-                        this.color_cnt[num4] = 0;
+                        this.color[index] = 0;
+                        this.color_cnt[index] = 0;
                     }
                 }
             }
             else
             {
-                this.argb_buff = (uint*) Module1.malloc((uint) (num * 4));
-                for (num4 = 0; num4 < num; num4++)
+                this.argb_buff = (uint*) Module1.malloc((uint) (pixelCount * 4));
+                for (index = 0; index < pixelCount; index++)
                 {
-                    this.argb_buff[num4] = ii.argb_buff[num4];
+                    this.argb_buff[index] = ii.argb_buff[index];
                 }
             }
             this.flag = ii.flag;
@@ -140,7 +140,7 @@ namespace colga
             this.grid_mode = 0;
             this.draw_type = clgbase.CLG.draw_type;
             this.format = IMGFMT.UNKNOWN;
-            int num = -1;
+            int result = -1;
             if (((filename == null) || (filename == "")) && (Clipboard.ContainsImage() == true))
             {
                 System.Drawing.Image clipImage = Clipboard.GetImage() ?? (System.Drawing.Image) Clipboard.GetData("colga.Image");
@@ -148,34 +148,34 @@ namespace colga
                 {
                     this.image_create(clipImage);
                     this.format = IMGFMT.CLIPBOARD;
-                    num = 0;
+                    result = 0;
                 }
             }
-            if (num == -1)
+            if (result == -1)
             {
                 fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
-                num = this.file_load_png(fileStream);
-                if (num == -1)
+                result = this.file_load_png(fileStream);
+                if (result == -1)
                 {
-                    num = this.file_load_bmp(fileStream);
+                    result = this.file_load_bmp(fileStream);
                 }
             }
             string extension = Path.GetExtension(filename);
-            if (num == -1)
+            if (result == -1)
             {
                 if (string.Compare(extension, ".tga", true) == 0)
                 {
-                    num = this.file_load_tga(fileStream);
+                    result = this.file_load_tga(fileStream);
                 }
-                if ((num == -1) && (string.Compare(extension, ".dds", true) == 0))
+                if ((result == -1) && (string.Compare(extension, ".dds", true) == 0))
                 {
-                    num = this.file_load_dds(fileStream);
+                    result = this.file_load_dds(fileStream);
                 }
-                if ((num == -1) && (string.Compare(extension, ".pvr", true) == 0))
+                if ((result == -1) && (string.Compare(extension, ".pvr", true) == 0))
                 {
-                    num = this.file_load_pvr(fileStream);
+                    result = this.file_load_pvr(fileStream);
                 }
-                if (num == -1)
+                if (result == -1)
                 {
                     try
                     {
@@ -228,22 +228,20 @@ namespace colga
 
         private unsafe int diff_and_set_min_color2(image_info ii, int idx1, int idx2)
         {
-            colorgroup* numPtr2;
-            colorgroup* pColGroup = (colorgroup*) (((byte*) Module1.color_groups) + (idx1 * 0x30));
-            colorgroup* numPtr = numPtr2 = (colorgroup*) (((byte*) Module1.color_groups) + (idx2 * 0x30));
-            if (pColGroup->locked == 0 && numPtr2->locked == 0)
+            colorgroup* group1 = (colorgroup*) (((byte*) Module1.color_groups) + (idx1 * 0x30));
+            colorgroup* group2 = (colorgroup*) (((byte*) Module1.color_groups) + (idx2 * 0x30));
+            if (group1->locked == 0 && group2->locked == 0)
             {
-                float num = numPtr->max_g - pColGroup->max_g;
-                if (Module1.merge_distance < num)
+                float dg = group2->max_g - group1->max_g;
+                if (Module1.merge_distance < dg)
                 {
                     return -1;
                 }
-                float num2 = numPtr->max_r - pColGroup->max_r;
-                float num3 = numPtr->max_b - pColGroup->max_b;
-                float num4 = numPtr->max_a - pColGroup->max_a;
-                float num5 = ((num2 * num2) + (num * num)) + (num3 * num3) + (num4 * num4);
-                float num6 = Module1.merge_distance;
-                if ((num6 * num6) >= num5)
+                float dr = group2->max_r - group1->max_r;
+                float db = group2->max_b - group1->max_b;
+                float da = group2->max_a - group1->max_a;
+                float distance2 = ((dr * dr) + (dg * dg)) + (db * db) + (da * da);
+                if ((Module1.merge_distance * Module1.merge_distance) >= distance2)
                 {
                     Module1.merge_colorgroup(ii, Module1.color_groups, idx1, idx2);
                     return 1;
@@ -268,42 +266,42 @@ namespace colga
 
         public static int trim_size(int len, int percent)
         {
-            int num;
-            int num2 = len * percent;
-            float num3 = num2 * 0.01f;
-            if (num3 > (num = num2 / 100))
+            int size;
+            int scaled = len * percent;
+            float exact = scaled * 0.01f;
+            if (exact > (size = scaled / 100))
             {
-                num++;
+                size++;
             }
-            return num;
+            return size;
         }
 
         public static int ruijo_size(int l)
         {
-            int num = 1;
+            int power = 1;
             if (l > 1)
             {
                 do
                 {
-                    num = num << 1;
+                    power = power << 1;
                 }
-                while (l > num);
+                while (l > power);
             }
-            return num;
+            return power;
         }
 
         public static int ruijo_size_min(int l)
         {
-            int num = 1;
+            int power = 1;
             if (l >= 1)
             {
                 do
                 {
-                    num = num << 1;
+                    power = power << 1;
                 }
-                while (l >= num);
+                while (l >= power);
             }
-            return (num / 2);
+            return (power / 2);
         }
 
         public unsafe uint get_pos_color(int pos)
@@ -342,10 +340,10 @@ namespace colga
 
         public unsafe void image_to_index(int ncol)
         {
-            int num = this.argb_to_color_index(0);
-            if (num > 0)
+            int colorCount = this.argb_to_color_index(0);
+            if (colorCount > 0)
             {
-                this.color_num = num;
+                this.color_num = colorCount;
             }
             if (this.image_to_index_pre(ncol, 0) < 0)
             {
@@ -606,7 +604,7 @@ namespace colga
         {
             int width = this.width;
             int height = this.height;
-            int[] numArray = new int[height * width];
+            int[] saved = new int[height * width];
             for (int y = 0; y < height; y++)
             {
                 for (int x = 0; x < width; x++)
@@ -614,11 +612,11 @@ namespace colga
                     int pos = (y * width) + x;
                     if (this.image_type == IMGTYP.ARGB)
                     {
-                        numArray[pos] = (int) this.argb_buff[pos];
+                        saved[pos] = (int) this.argb_buff[pos];
                     }
                     else
                     {
-                        numArray[pos] = this.index_buff[pos];
+                        saved[pos] = this.index_buff[pos];
                     }
                 }
             }
@@ -626,37 +624,37 @@ namespace colga
             {
                 for (int j = 0; j < width; j++)
                 {
-                    int num14;
+                    int dest;
                     int index = (i * width) + j;
                     switch (mode)
                     {
                         case 0:
-                            num14 = (j * height) + ((height - i) - 1);
+                            dest = (j * height) + ((height - i) - 1);
                             break;
 
                         case 1:
-                            num14 = (((width - j) - 1) * height) + i;
+                            dest = (((width - j) - 1) * height) + i;
                             break;
 
                         case 2:
-                            num14 = (((height - i) - 1) * width) + j;
+                            dest = (((height - i) - 1) * width) + j;
                             break;
 
                         case 3:
-                            num14 = (((i + 1) * width) - j) - 1;
+                            dest = (((i + 1) * width) - j) - 1;
                             break;
 
                         default:
-                            num14 = (j * height) + ((height - i) - 1);
+                            dest = (j * height) + ((height - i) - 1);
                             break;
                     }
                     if (this.image_type == IMGTYP.ARGB)
                     {
-                        this.argb_buff[num14] = (uint) numArray[index];
+                        this.argb_buff[dest] = (uint) saved[index];
                     }
                     else
                     {
-                        this.index_buff[num14] = numArray[index];
+                        this.index_buff[dest] = saved[index];
                     }
                 }
             }
@@ -669,227 +667,219 @@ namespace colga
 
         public void trim_calc()
         {
-            clgbase clgbase3 = clgbase.CLG;
-            int num7;
-            switch (clgbase3.trim_mode)
+            clgbase clg = clgbase.CLG;
+            int scaled;
+            switch (clg.trim_mode)
             {
                 case 0:
                 {
-                    int num3 = clgbase3.trim_1kotei_mode;
-                    if (num3 == 0)
+                    int fixMode = clg.trim_1kotei_mode;
+                    if (fixMode == 0)
                     {
-                        if (clgbase3.trim_1size_type == 0)
+                        if (clg.trim_1size_type == 0)
                         {
-                            clgbase3.trim_width = clgbase3.trim_1width;
-                            clgbase3.trim_height = clgbase3.trim_1height;
+                            clg.trim_width = clg.trim_1width;
+                            clg.trim_height = clg.trim_1height;
                         }
                         else
                         {
-                            num7 = clgbase3.trim_1width;
-                            int num35 = this.width * num7;
-                            float num36 = num35 * 0.01f;
-                            int num37 = num35 / 0x64;
-                            if (num36 > num37)
+                            int scaledWidth = this.width * clg.trim_1width;
+                            float exactWidth = scaledWidth * 0.01f;
+                            int newWidth = scaledWidth / 0x64;
+                            if (exactWidth > newWidth)
                             {
-                                num37++;
+                                newWidth++;
                             }
-                            clgbase3.trim_width = num37;
-                            num7 = clgbase3.trim_1height;
-                            int num38 = this.height * num7;
-                            float num39 = num38 * 0.01f;
-                            int num40 = num38 / 0x64;
-                            if (num39 > num40)
+                            clg.trim_width = newWidth;
+                            int scaledHeight = this.height * clg.trim_1height;
+                            float exactHeight = scaledHeight * 0.01f;
+                            int newHeight = scaledHeight / 0x64;
+                            if (exactHeight > newHeight)
                             {
-                                num40++;
+                                newHeight++;
                             }
-                            clgbase3.trim_height = num40;
+                            clg.trim_height = newHeight;
                         }
                     }
                     else
                     {
-                        int num4;
-                        int num5;
-                        if (clgbase3.trim_1size_type == 0)
+                        int trimWidth;
+                        int trimHeight;
+                        if (clg.trim_1size_type == 0)
                         {
-                            num4 = clgbase3.trim_1width;
-                            num5 = clgbase3.trim_1height;
+                            trimWidth = clg.trim_1width;
+                            trimHeight = clg.trim_1height;
                         }
                         else
                         {
-                            num7 = clgbase3.trim_1width;
-                            int num9 = this.width * num7;
-                            float num8 = num9 * 0.01f;
-                            int num = num9 / 0x64;
-                            if (num8 > num)
+                            int scaledWidth = this.width * clg.trim_1width;
+                            float exactWidth = scaledWidth * 0.01f;
+                            int newWidth = scaledWidth / 0x64;
+                            if (exactWidth > newWidth)
                             {
-                                num++;
+                                newWidth++;
                             }
-                            num4 = num;
-                            num7 = clgbase3.trim_1height;
-                            int num10 = this.height * num7;
-                            float num11 = num10 * 0.01f;
-                            int num2 = num10 / 0x64;
-                            if (num11 > num2)
+                            trimWidth = newWidth;
+                            int scaledHeight = this.height * clg.trim_1height;
+                            float exactHeight = scaledHeight * 0.01f;
+                            int newHeight = scaledHeight / 0x64;
+                            if (exactHeight > newHeight)
                             {
-                                num2++;
+                                newHeight++;
                             }
-                            num5 = num2;
+                            trimHeight = newHeight;
                         }
-                        if (num3 == 1)
+                        if (fixMode == 1)
                         {
                             int width = this.width;
-                            float num12 = ((float) num4) / ((float) width);
+                            float widthRatio = ((float) trimWidth) / ((float) width);
                             int height = this.height;
-                            float num13 = ((float) num5) / ((float) height);
+                            float heightRatio = ((float) trimHeight) / ((float) height);
                             // The shorter side keeps at least one pixel, e.g. a 16x1 strip fitted to
                             // 4x4 becomes 4x1.
-                            if (num12 > num13)
+                            if (widthRatio > heightRatio)
                             {
-                                num4 = Math.Max(1, (width * num5) / height);
+                                trimWidth = Math.Max(1, (width * trimHeight) / height);
                             }
                             else
                             {
-                                num5 = Math.Max(1, (height * num4) / width);
+                                trimHeight = Math.Max(1, (height * trimWidth) / width);
                             }
                         }
-                        else if (num3 == 2)
+                        else if (fixMode == 2)
                         {
-                            int num17 = this.width;
-                            float num18 = ((float) num4) / ((float) num17);
-                            int num19 = this.height;
-                            float num20 = ((float) num5) / ((float) num19);
-                            if (num18 > num20)
+                            int width = this.width;
+                            float widthRatio = ((float) trimWidth) / ((float) width);
+                            int height = this.height;
+                            float heightRatio = ((float) trimHeight) / ((float) height);
+                            if (widthRatio > heightRatio)
                             {
-                                num5 = (num19 * num4) / num17;
+                                trimHeight = (height * trimWidth) / width;
                             }
                             else
                             {
-                                num4 = (num17 * num5) / num19;
+                                trimWidth = (width * trimHeight) / height;
                             }
                         }
-                        clgbase3.trim_width = num4;
-                        clgbase3.trim_height = num5;
+                        clg.trim_width = trimWidth;
+                        clg.trim_height = trimHeight;
                     }
-                    switch (clgbase3.trim_1w_style)
+                    switch (clg.trim_1w_style)
                     {
                         case 0:
-                            clgbase3.trim_left = 0;
+                            clg.trim_left = 0;
                             break;
 
                         case 1:
-                            clgbase3.trim_left = (clgbase3.trim_width - this.width) / 2;
+                            clg.trim_left = (clg.trim_width - this.width) / 2;
                             break;
 
                         case 2:
-                            clgbase3.trim_left = clgbase3.trim_width - this.width;
+                            clg.trim_left = clg.trim_width - this.width;
                             break;
                     }
-                    switch (clgbase3.trim_1h_style)
+                    switch (clg.trim_1h_style)
                     {
                         case 0:
-                            clgbase3.trim_top = 0;
+                            clg.trim_top = 0;
                             break;
 
                         case 1:
-                            clgbase3.trim_top = (clgbase3.trim_height - this.height) / 2;
+                            clg.trim_top = (clg.trim_height - this.height) / 2;
                             break;
 
                         case 2:
-                            clgbase3.trim_top = clgbase3.trim_height - this.height;
+                            clg.trim_top = clg.trim_height - this.height;
                             break;
                     }
                     break;
                 }
                 case 1:
                 {
-                    int left = clgbase3.trim_2left;
-                    clgbase3.trim_left = left;
-                    int top = clgbase3.trim_2top;
-                    clgbase3.trim_top = top;
-                    clgbase3.trim_width = ((clgbase3.trim_2right + this.width) + left);
-                    clgbase3.trim_height = ((clgbase3.trim_2bottom + this.height) + top);
+                    int left = clg.trim_2left;
+                    clg.trim_left = left;
+                    int top = clg.trim_2top;
+                    clg.trim_top = top;
+                    clg.trim_width = ((clg.trim_2right + this.width) + left);
+                    clg.trim_height = ((clg.trim_2bottom + this.height) + top);
                     break;
                 }
                 case 2:
                 {
-                    int num22 = clgbase3.trim_3mode;
-                    int num23;
-                    int num24;
-                    if (num22 < 4)
+                    int roundMode = clg.trim_3mode;
+                    int roundedWidth;
+                    int roundedHeight;
+                    if (roundMode < 4)
                     {
-                        int num33 = 2 << num22;
-                        int num34 = num33 - 1;
-                        num23 = ((this.width + num34) / num33) * num33;
-                        num24 = ((this.height + num34) / num33) * num33;
+                        int step = 2 << roundMode;
+                        int mask = step - 1;
+                        roundedWidth = ((this.width + mask) / step) * step;
+                        roundedHeight = ((this.height + mask) / step) * step;
                     }
                     else
                     {
-                        int num27 = 2 << (num22 - 4);
-                        num23 = (this.width / num27) * num27;
-                        num24 = (this.height / num27) * num27;
-                        int num28 = (num23 != 0) ? num23 : num27;
-                        num23 = num28;
-                        int num29 = (num24 != 0) ? num24 : num27;
-                        num24 = num29;
+                        int step = 2 << (roundMode - 4);
+                        roundedWidth = (this.width / step) * step;
+                        roundedHeight = (this.height / step) * step;
+                        roundedWidth = (roundedWidth != 0) ? roundedWidth : step;
+                        roundedHeight = (roundedHeight != 0) ? roundedHeight : step;
                     }
-                    clgbase3.trim_top = 0;
-                    clgbase3.trim_left = 0;
-                    clgbase3.trim_width = num23;
-                    clgbase3.trim_height = num24;
+                    clg.trim_top = 0;
+                    clg.trim_left = 0;
+                    clg.trim_width = roundedWidth;
+                    clg.trim_height = roundedHeight;
                     break;
                 }
                 case 3:
                 {
-                    int num30 = clgbase3.trim_4size;
-                    num7 = this.width * num30;
-                    float num15 = num7 * 0.01f;
-                    int num16 = num7 / 0x64;
-                    if (num15 > num16)
+                    int percent = clg.trim_4size;
+                    scaled = this.width * percent;
+                    float exactWidth = scaled * 0.01f;
+                    int newWidth = scaled / 0x64;
+                    if (exactWidth > newWidth)
                     {
-                        num16++;
+                        newWidth++;
                     }
-                    num7 = this.height * num30;
-                    float num31 = num7 * 0.01f;
-                    int num17 = num7 / 0x64;
-                    if (num31 > num17)
+                    scaled = this.height * percent;
+                    float exactHeight = scaled * 0.01f;
+                    int newHeight = scaled / 0x64;
+                    if (exactHeight > newHeight)
                     {
-                        num17++;
+                        newHeight++;
                     }
-                    int num19 = 1;
-                    if (num16 > 1)
+                    int powerWidth = 1;
+                    if (newWidth > 1)
                     {
                         do
                         {
-                            num19 = num19 << 1;
+                            powerWidth = powerWidth << 1;
                         }
-                        while (num16 > num19);
+                        while (newWidth > powerWidth);
                     }
-                    int numInit5 = num19;
-                    int num21 = 1;
-                    if (num17 > 1)
+                    int powerHeight = 1;
+                    if (newHeight > 1)
                     {
                         do
                         {
-                            num21 = num21 << 1;
+                            powerHeight = powerHeight << 1;
                         }
-                        while (num17 > num21);
+                        while (newHeight > powerHeight);
                     }
-                    int numInit6 = num21;
-                    if (clgbase3.trim_4mode != 0)
+                    if (clg.trim_4mode != 0)
                     {
-                        if (num19 < num21)
+                        if (powerWidth < powerHeight)
                         {
-                            numInit5 = num21;
+                            powerWidth = powerHeight;
                         }
                         else
                         {
-                            numInit6 = num19;
+                            powerHeight = powerWidth;
                         }
                     }
-                    clgbase3.trim_top = 0;
-                    clgbase3.trim_left = 0;
-                    clgbase3.trim_width = numInit5;
-                    clgbase3.trim_height = numInit6;
+                    clg.trim_top = 0;
+                    clg.trim_left = 0;
+                    clg.trim_width = powerWidth;
+                    clg.trim_height = powerHeight;
                     break;
                 }
             }
@@ -900,47 +890,47 @@ namespace colga
             if (this.image_type == IMGTYP.ARGB)
             {
                 uint backColor = clgbase.CLG.back_color;
-                uint* numPtr = (uint*) Module1.malloc((uint) ((new_w * new_h) * 4));
+                uint* newArgb = (uint*) Module1.malloc((uint) ((new_w * new_h) * 4));
                 for (int i = 0; i < new_h; i++)
                 {
-                    int num2 = i - img_top;
+                    int srcY = i - img_top;
                     for (int j = 0; j < new_w; j++)
                     {
-                        int num11 = j - img_left;
-                        if ((num11 >= 0) && (num11 < this.width) && (num2 >= 0) && (num2 < this.height))
+                        int srcX = j - img_left;
+                        if ((srcX >= 0) && (srcX < this.width) && (srcY >= 0) && (srcY < this.height))
                         {
-                            numPtr[(i * new_w) + j] = this.argb_buff[(num2 * this.width) + num11];
+                            newArgb[(i * new_w) + j] = this.argb_buff[(srcY * this.width) + srcX];
                         }
                         else
                         {
-                            numPtr[(i * new_w) + j] = backColor;
+                            newArgb[(i * new_w) + j] = backColor;
                         }
                     }
                 }
                 Module1.free((void*) this.argb_buff);
-                this.argb_buff = numPtr;
+                this.argb_buff = newArgb;
             }
             else
             {
-                int* numPtr4 = (int*) Module1.malloc((uint) ((new_w * new_h) * 4));
+                int* newIndex = (int*) Module1.malloc((uint) ((new_w * new_h) * 4));
                 for (int i = 0; i < new_h; i++)
                 {
-                    int num9 = i - img_top;
+                    int srcY = i - img_top;
                     for (int j = 0; j < new_w; j++)
                     {
-                        int num11 = j - img_left;
-                        if ((num11 >= 0) && (num11 < this.width) && (num9 >= 0) && (num9 < this.height))
+                        int srcX = j - img_left;
+                        if ((srcX >= 0) && (srcX < this.width) && (srcY >= 0) && (srcY < this.height))
                         {
-                            numPtr4[(i * new_w) + j] = this.index_buff[(num9 * this.width) + num11];
+                            newIndex[(i * new_w) + j] = this.index_buff[(srcY * this.width) + srcX];
                         }
                         else
                         {
-                            numPtr4[(i * new_w) + j] = 0;
+                            newIndex[(i * new_w) + j] = 0;
                         }
                     }
                 }
                 Module1.free((void*) this.index_buff);
-                this.index_buff = numPtr4;
+                this.index_buff = newIndex;
             }
             this.width = new_w;
             this.height = new_h;
