@@ -111,8 +111,8 @@ static partial class Module1
     }
 
     /// <summary>
-    /// Allocates an empty handle and stores it in the block. It must be paired with
-    /// string_handle_free, which frees the handle and zeroes the word.
+    /// Allocates an empty handle and stores it in the block. It must be paired with string_handle_free, which frees
+    /// the handle and zeroes the word.
     /// </summary>
     [DebuggerStepThrough]
     [SecuritySafeCritical]
@@ -151,8 +151,7 @@ static partial class Module1
         {
             string_handle_set((string_handle*)support, "The C++ module failed to load.\n");
             // The increment sits in a finally inside a constrained region, so it cannot be
-            // interrupted halfway. The counted flag then records exactly whether
-            // cleanup_after_failure must undo it.
+            // interrupted halfway. The counted flag then records exactly whether cleanup_after_failure must undo it.
             RuntimeHelpers.PrepareConstrainedRegions();
             try
             {
@@ -185,9 +184,8 @@ static partial class Module1
     }
 
     /// <summary>
-    /// Undoes the reference taken in language_support_initialize and runs the exit callbacks. If
-    /// this cleanup itself throws, the exception is raised wrapping both the original and the new
-    /// one.
+    /// Undoes the reference taken in language_support_initialize and runs the exit callbacks. If this cleanup itself throws,
+    /// the exception is raised wrapping both the original and the new one.
     /// </summary>
     [SecurityCritical]
     [DebuggerStepThrough]
@@ -237,8 +235,8 @@ static partial class Module1
 
     /// <summary>
     /// Runs the process exit callbacks and clears the startup flags. The C runtime is shut down
-    /// only if native_started shows this module started it, and the native state is then reset so a
-    /// later start is seen as fresh.
+    /// only if native_started shows this module started it, and the native state is then reset so a later start
+    /// is seen as fresh.
     /// </summary>
     [SecurityCritical]
     internal static unsafe int uninitialize_default_domain(void* cookie)

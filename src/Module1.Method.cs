@@ -40,9 +40,9 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Does the same split as argb_to_wxyz but reads brightness and colour difference from the
-    /// precomputed wxyz_work table rather than computing them. wxyz_work must already hold a full
-    /// 2^24-entry table, because there is no bounds or null check here.
+    /// Does the same split as argb_to_wxyz but reads brightness and colour difference from the precomputed
+    /// wxyz_work table rather than computing them. wxyz_work must already hold a full 2^24-entry
+    /// table, because there is no bounds or null check here.
     /// </summary>
     internal static unsafe void argb_to_wxyz_work(uint argb, float* wxyz)
     {
@@ -68,9 +68,9 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Reverses argb_to_wxyz: it turns alpha, brightness and the two colour differences back into
-    /// packed ARGB. Each channel is truncated toward zero and then clamped to 0..255, so values
-    /// pushed out of range by rounding or edits saturate instead of wrapping.
+    /// Reverses argb_to_wxyz: it turns alpha, brightness and the two colour differences back into packed
+    /// ARGB. Each channel is truncated toward zero and then clamped to 0..255, so values pushed out
+    /// of range by rounding or edits saturate instead of wrapping.
     /// </summary>
     internal static unsafe void wxyz_to_argb(uint* argb, float* wxyz)
     {
@@ -164,9 +164,8 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// This is the unload handler. The exchange on uninitialized makes sure the body runs at most
-    /// once, even when several unload events arrive. It only runs once initialized shows
-    /// initialisation has happened.
+    /// This is the unload handler. The exchange on uninitialized makes sure the body runs at most once, even
+    /// when several unload events arrive. It only runs once initialized shows initialisation has happened.
     /// </summary>
     [System.Security.SecurityCritical]
     [PrePrepareMethod]
@@ -326,8 +325,8 @@ static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Unlike _initatexit_m, this returns 1 even when domain_enter fails, so the caller cannot tell
-    /// that no table was allocated.
+    /// Unlike _initatexit_m, this returns 1 even when domain_enter fails, so the caller cannot tell that no
+    /// table was allocated.
     /// </summary>
     [DebuggerStepThrough]
     [System.Security.SecurityCritical]
