@@ -511,69 +511,69 @@ namespace colga
                     ImageCodecInfo encoderInfo = this.GetEncoderInfo("image/jpeg");
                     System.Drawing.Imaging.Encoder quality = System.Drawing.Imaging.Encoder.Quality;
                     EncoderParameters encoderParams = new EncoderParameters(1);
-                    EncoderParameter parameter3 = new EncoderParameter(quality, (long) clgbase.CLG.jpeg_compress);
-                    encoderParams.Param[0] = parameter3;
+                    EncoderParameter parameter = new EncoderParameter(quality, (long) clgbase.CLG.jpeg_compress);
+                    encoderParams.Param[0] = parameter;
                     image.Save(filename, encoderInfo, encoderParams);
                     break;
                 }
                 case IMGFMT.TIFF:
                 {
-                    ImageCodecInfo encoder2 = this.GetEncoderInfo("image/tiff");
+                    ImageCodecInfo encoderInfo = this.GetEncoderInfo("image/tiff");
                     System.Drawing.Imaging.Encoder colorDepth = System.Drawing.Imaging.Encoder.ColorDepth;
-                    EncoderParameters parameters2 = new EncoderParameters(1);
+                    EncoderParameters encoderParams = new EncoderParameters(1);
                     switch (this.image_type)
                     {
                         case IMGTYP.ARGB:
                         {
                             EncoderParameter parameter = new EncoderParameter(colorDepth, (long) 0x20L);
-                            parameters2.Param[0] = parameter;
+                            encoderParams.Param[0] = parameter;
                             break;
                         }
                         case IMGTYP.INDEX256:
                         {
-                            EncoderParameter parameterp5 = new EncoderParameter(colorDepth, (long) 0x20L);
-                            parameters2.Param[0] = parameterp5;
+                            EncoderParameter parameter = new EncoderParameter(colorDepth, (long) 0x20L);
+                            encoderParams.Param[0] = parameter;
                             break;
                         }
                         default:
                         {
-                            EncoderParameter parameterp6 = new EncoderParameter(colorDepth, (long) 0x20L);
-                            parameters2.Param[0] = parameterp6;
+                            EncoderParameter parameter = new EncoderParameter(colorDepth, (long) 0x20L);
+                            encoderParams.Param[0] = parameter;
                             break;
                         }
                     }
-                    image.Save(filename, encoder2, parameters2);
+                    image.Save(filename, encoderInfo, encoderParams);
                     break;
                 }
                 case IMGFMT.GIF:
                 {
-                    ImageCodecInfo encoder3 = this.GetEncoderInfo("image/gif");
-                    EncoderParameters parameters3 = new EncoderParameters(4);
-                    parameters3.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Version, (long) 10L);
-                    parameters3.Param[1] = new EncoderParameter(System.Drawing.Imaging.Encoder.RenderMethod, (long) 11L);
-                    parameters3.Param[2] = new EncoderParameter(System.Drawing.Imaging.Encoder.ScanMethod, (long) 8L);
+                    ImageCodecInfo encoderInfo = this.GetEncoderInfo("image/gif");
+                    EncoderParameters encoderParams = new EncoderParameters(4);
+                    encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Version, (long) EncoderValue.VersionGif89);
+                    encoderParams.Param[1] = new EncoderParameter(System.Drawing.Imaging.Encoder.RenderMethod, (long) EncoderValue.RenderProgressive);
+                    encoderParams.Param[2] = new EncoderParameter(System.Drawing.Imaging.Encoder.ScanMethod, (long) EncoderValue.ScanMethodNonInterlaced);
                     switch (this.image_type)
                     {
                         case IMGTYP.ARGB:
                         {
-                            EncoderParameter parameterp9 = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
-                            parameters3.Param[3] = parameterp9;
+                            EncoderParameter parameter = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
+                            encoderParams.Param[3] = parameter;
                             break;
                         }
                         case IMGTYP.INDEX256:
                         {
-                            EncoderParameter parameterp10 = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
-                            parameters3.Param[3] = parameterp10;
+                            EncoderParameter parameter = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
+                            encoderParams.Param[3] = parameter;
                             break;
                         }
                         default:
                         {
-                            EncoderParameter parameterp11 = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
-                            parameters3.Param[3] = parameterp11;
+                            EncoderParameter parameter = new EncoderParameter(System.Drawing.Imaging.Encoder.ColorDepth, (long) 8L);
+                            encoderParams.Param[3] = parameter;
                             break;
                         }
                     }
-                    image.Save(filename, encoder3, parameters3);
+                    image.Save(filename, encoderInfo, encoderParams);
                     break;
                 }
                 case IMGFMT.CLIPBOARD:
