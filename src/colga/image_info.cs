@@ -411,31 +411,30 @@ namespace colga
             {
                 case IMGTYP.ARGB:
                 {
-                    uint* numPtr3 = (uint*) scan0.ToPointer();
-                    for (int num8 = 0; num8 < this.height; num8++)
+                    uint* pixels = (uint*) scan0.ToPointer();
+                    for (int y = 0; y < this.height; y++)
                     {
-                        for (int num9 = 0; num9 < this.width; num9++)
+                        for (int x = 0; x < this.width; x++)
                         {
-                            numPtr3[((bitmapdata.Stride * num8) / 4) + num9] = this.argb_buff[(this.width * num8) + num9];
+                            pixels[((bitmapdata.Stride * y) / 4) + x] = this.argb_buff[(this.width * y) + x];
                         }
                     }
                     break;
                 }
                 case IMGTYP.INDEX256:
                 {
-                    byte* numPtr2 = (byte*) scan0.ToPointer();
+                    byte* pixels = (byte*) scan0.ToPointer();
                     for (int m = 0; m < this.height; m++)
                     {
                         for (int n = 0; n < bitmapdata.Stride; n++)
                         {
                             if (n < this.width)
                             {
-                                byte num6 = (byte) this.index_buff[(this.width * m) + n];
-                                numPtr2[n + (bitmapdata.Stride * m)] = num6;
+                                pixels[n + (bitmapdata.Stride * m)] = (byte) this.index_buff[(this.width * m) + n];
                             }
                             else
                             {
-                                numPtr2[n + (bitmapdata.Stride * m)] = 0;
+                                pixels[n + (bitmapdata.Stride * m)] = 0;
                             }
                         }
                     }
@@ -458,12 +457,12 @@ namespace colga
                 }
                 default:
                 {
-                    byte* numPtr = (byte*) scan0.ToPointer();
+                    byte* pixels = (byte*) scan0.ToPointer();
                     for (int i = 0; i < this.height; i++)
                     {
                         for (int j = 0; j < this.width; j++)
                         {
-                            byte* dst = numPtr + (((bitmapdata.Stride * i * 2) + j) / 2);
+                            byte* dst = pixels + (((bitmapdata.Stride * i * 2) + j) / 2);
                             int index = this.index_buff[(this.width * i) + j];
                             if ((j & 1) == 0)
                             {
