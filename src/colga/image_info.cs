@@ -667,7 +667,6 @@ namespace colga
         public void trim_calc()
         {
             clgbase clg = clgbase.CLG;
-            int scaled;
             switch (clg.trim_mode)
             {
                 case 0:
@@ -682,22 +681,8 @@ namespace colga
                         }
                         else
                         {
-                            int scaledWidth = this.width * clg.trim_1width;
-                            float exactWidth = scaledWidth * 0.01f;
-                            int newWidth = scaledWidth / 0x64;
-                            if (exactWidth > newWidth)
-                            {
-                                newWidth++;
-                            }
-                            clg.trim_width = newWidth;
-                            int scaledHeight = this.height * clg.trim_1height;
-                            float exactHeight = scaledHeight * 0.01f;
-                            int newHeight = scaledHeight / 0x64;
-                            if (exactHeight > newHeight)
-                            {
-                                newHeight++;
-                            }
-                            clg.trim_height = newHeight;
+                            clg.trim_width = trim_size(this.width, clg.trim_1width);
+                            clg.trim_height = trim_size(this.height, clg.trim_1height);
                         }
                     }
                     else
@@ -711,22 +696,8 @@ namespace colga
                         }
                         else
                         {
-                            int scaledWidth = this.width * clg.trim_1width;
-                            float exactWidth = scaledWidth * 0.01f;
-                            int newWidth = scaledWidth / 0x64;
-                            if (exactWidth > newWidth)
-                            {
-                                newWidth++;
-                            }
-                            trimWidth = newWidth;
-                            int scaledHeight = this.height * clg.trim_1height;
-                            float exactHeight = scaledHeight * 0.01f;
-                            int newHeight = scaledHeight / 0x64;
-                            if (exactHeight > newHeight)
-                            {
-                                newHeight++;
-                            }
-                            trimHeight = newHeight;
+                            trimWidth = trim_size(this.width, clg.trim_1width);
+                            trimHeight = trim_size(this.height, clg.trim_1height);
                         }
                         if (fixMode == 1)
                         {
@@ -832,20 +803,8 @@ namespace colga
                 case 3:
                 {
                     int percent = clg.trim_4size;
-                    scaled = this.width * percent;
-                    float exactWidth = scaled * 0.01f;
-                    int newWidth = scaled / 0x64;
-                    if (exactWidth > newWidth)
-                    {
-                        newWidth++;
-                    }
-                    scaled = this.height * percent;
-                    float exactHeight = scaled * 0.01f;
-                    int newHeight = scaled / 0x64;
-                    if (exactHeight > newHeight)
-                    {
-                        newHeight++;
-                    }
+                    int newWidth = trim_size(this.width, percent);
+                    int newHeight = trim_size(this.height, percent);
                     int powerWidth = 1;
                     if (newWidth > 1)
                     {
